@@ -1,0 +1,11 @@
+namespace SolbeTro
+{
+	/// <summary>
+	/// Miles is 0, the default value.
+	/// </summary>
+	public enum DisanceUnits
+	{
+		Miles,
+		Kilometers
+	}
+}

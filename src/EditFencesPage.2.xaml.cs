@@ -1,0 +1,714 @@
+namespace SolbeTro;
+
+using CommunityToolkit.Maui.Converters;
+using Microsoft.Maui.Controls.Shapes;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Layouts;
+using System.Collections.ObjectModel;
+using Microsoft.Maui.Controls.Maps;
+
+public partial class EditFencesPage : ContentPage
+{
+     // Named elements of the page layout.
+     private Grid MapGrid;
+     private Label imgBack;
+     private Label lblTitle;
+     private Image imgNew;
+     private WebView webMap;
+     private BoxView boxDrag;
+     private CollectionView lvwFences;
+     private Grid grdFence;
+     private Label lblName;
+     private Entry txtName;
+     private Label lblDescription;
+     private Entry txtDescription;
+     private Label lblEnterAlert;
+     private Switch chkEnter;
+     private Label lblExitAlert;
+     private Switch chkExit;
+     private Label lblAppliesDevices;
+     private Picker cmbDevices;
+     private Label imgRemoveDevice;
+     private Grid FenceShape;
+     private Switch chkCircle;
+     private Frame frmAddDevice;
+     private CollectionView lvwAddDevice;
+     //===================================================================================================================
+     public EditFencesPage()
+     {
+          // Initialize the UI components.
+          InitializeComponent();
+     }
+     //===================================================================================================================
+     private void InitializeComponent()
+     {
+          // Colours taken from the application resources.
+          Color accent_colour = (Color)Application.Current.Resources["AccentColour"];
+          Color white_background_colour = (Color)Application.Current.Resources["WhiteBackgroundColour"];
+          Color dark_text_colour = (Color)Application.Current.Resources["DarkTextColour"];
+
+          // The page grid holding the title bar, the map and the sliding fence panel.
+          MapGrid = new Grid
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               Padding = new Thickness(0, 0, 0, 0),
+               Margin = new Thickness(0, 0, 0, 0),
+               RowSpacing = 0,
+               BackgroundColor = accent_colour,
+               ColumnDefinitions =
+               {
+                    new ColumnDefinition(new GridLength(50)),
+                    new ColumnDefinition(new GridLength(2, GridUnitType.Star)),
+                    new ColumnDefinition(new GridLength(50))
+               },
+               RowDefinitions =
+               {
+                    new RowDefinition(new GridLength(50)),
+                    new RowDefinition(GridLength.Star),
+                    new RowDefinition(new GridLength(270))
+               }
+          };
+
+          // Back arrow.
+          imgBack = new Label
+          {
+               Text = "\uF060",
+               FontFamily = "FontAwesome",
+               FontSize = 24,
+               HorizontalOptions = LayoutOptions.Center,
+               VerticalOptions = LayoutOptions.Center
+          };
+          TapGestureRecognizer back_tap = new TapGestureRecognizer();
+          back_tap.Tapped += Back_Tapped;
+          imgBack.GestureRecognizers.Add(back_tap);
+          MapGrid.Add(imgBack, 0, 0);
+
+          // Page title.
+          lblTitle = new Label
+          {
+               FontSize = 18,
+               Text = "Fences",
+               VerticalOptions = LayoutOptions.Center,
+               HorizontalOptions = LayoutOptions.Start,
+               VerticalTextAlignment = TextAlignment.Center,
+               HeightRequest = 50,
+               TextColor = Colors.White,
+               FontAttributes = FontAttributes.Bold
+          };
+          MapGrid.Add(lblTitle, 1, 0);
+
+          // New fence image.
+          imgNew = new Image
+          {
+               Source = ImageSource.FromFile("plus.png"),
+               VerticalOptions = LayoutOptions.Center,
+               HeightRequest = 30,
+               Margin = new Thickness(0, 0, 10, 0)
+          };
+          MapGrid.Add(imgNew, 2, 0);
+
+          // The map.
+          webMap = new WebView
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill
+          };
+          MapGrid.Add(webMap, 0, 1);
+          Grid.SetColumnSpan(webMap, 3);
+
+          // The panel below the map that can be dragged up and down.
+          Grid panel = new Grid
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               BackgroundColor = white_background_colour,
+               RowDefinitions =
+               {
+                    new RowDefinition(new GridLength(30)),
+                    new RowDefinition(GridLength.Star)
+               }
+          };
+          PanGestureRecognizer panel_pan = new PanGestureRecognizer();
+          panel_pan.PanUpdated += LPan_PanUpdated;
+          panel.GestureRecognizers.Add(panel_pan);
+
+          // The drag bar.
+          boxDrag = new BoxView
+          {
+               HeightRequest = 3,
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Start,
+               Margin = new Thickness(25, 10, 25, 0),
+               BackgroundColor = Colors.DarkGray
+          };
+          panel.Add(boxDrag, 0, 0);
+
+          // The list of fences.
+          lvwFences = new CollectionView
+          {
+               SelectionMode = SelectionMode.Single,
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               ItemTemplate = new DataTemplate(LoadFenceItemTemplate)
+          };
+          panel.Add(lvwFences, 0, 1);
+
+          // The fence editing form, hidden until a fence is edited.
+          grdFence = new Grid
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               Padding = new Thickness(3, 3, 3, 3),
+               IsVisible = false,
+               RowDefinitions =
+               {
+                    new RowDefinition(GridLength.Star),
+                    new RowDefinition(new GridLength(50))
+               }
+          };
+
+          ScrollView scroll = new ScrollView
+          {
+               BackgroundColor = white_background_colour
+          };
+
+          Grid form = new Grid
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               BackgroundColor = Colors.White,
+               ColumnDefinitions =
+               {
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(new GridLength(100)),
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(GridLength.Auto)
+               },
+               RowDefinitions =
+               {
+                    new RowDefinition(GridLength.Auto),
+                    new RowDefinition(GridLength.Auto),
+                    new RowDefinition(GridLength.Auto),
+                    new RowDefinition(new GridLength(40)),
+                    new RowDefinition(GridLength.Auto)
+               }
+          };
+
+          // Name.
+          lblName = new Label
+          {
+               FontSize = 12,
+               TextColor = Colors.Black,
+               Text = "Name",
+               HorizontalOptions = LayoutOptions.Start,
+               VerticalOptions = LayoutOptions.Center
+          };
+          form.Add(lblName, 0, 0);
+          Grid.SetColumnSpan(lblName, 1);
+
+          txtName = new Entry
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Center,
+               HeightRequest = 40,
+               TextColor = dark_text_colour
+          };
+          form.Add(txtName, 1, 0);
+          Grid.SetColumnSpan(txtName, 3);
+
+          // Description.
+          lblDescription = new Label
+          {
+               FontSize = 12,
+               TextColor = Colors.Black,
+               Text = "Description",
+               HorizontalOptions = LayoutOptions.Start,
+               VerticalOptions = LayoutOptions.Center
+          };
+          form.Add(lblDescription, 0, 1);
+          Grid.SetColumnSpan(lblDescription, 2);
+
+          txtDescription = new Entry
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Center,
+               HeightRequest = 40,
+               TextColor = dark_text_colour
+          };
+          form.Add(txtDescription, 1, 1);
+          Grid.SetColumnSpan(txtDescription, 3);
+
+          // Alerts.
+          lblEnterAlert = new Label
+          {
+               FontSize = 12,
+               TextColor = Colors.Black,
+               Text = "Alert on Enter",
+               HorizontalOptions = LayoutOptions.Start,
+               VerticalOptions = LayoutOptions.Center,
+               Margin = new Thickness(0, 0, 5, 0)
+          };
+          form.Add(lblEnterAlert, 0, 2);
+          Grid.SetColumnSpan(lblEnterAlert, 1);
+
+          chkEnter = new Switch
+          {
+               HorizontalOptions = LayoutOptions.Start
+          };
+          form.Add(chkEnter, 1, 2);
+
+          lblExitAlert = new Label
+          {
+               FontSize = 12,
+               TextColor = Colors.Black,
+               Text = "Alert on Exit",
+               HorizontalOptions = LayoutOptions.End,
+               VerticalOptions = LayoutOptions.Center,
+               Margin = new Thickness(0, 0, 5, 0)
+          };
+          form.Add(lblExitAlert, 2, 2);
+
+          chkExit = new Switch
+          {
+               HorizontalOptions = LayoutOptions.Start,
+               VerticalOptions = LayoutOptions.Center
+          };
+          form.Add(chkExit, 3, 2);
+
+          // Applicable devices.
+          lblAppliesDevices = new Label
+          {
+               FontSize = 12,
+               Text = "Applies to Devices",
+               HorizontalOptions = LayoutOptions.Start,
+               VerticalOptions = LayoutOptions.Center,
+               TextColor = dark_text_colour
+          };
+          form.Add(lblAppliesDevices, 0, 3);
+          Grid.SetColumnSpan(lblAppliesDevices, 2);
+
+          cmbDevices = new Picker
+          {
+               WidthRequest = 100,
+               TextColor = dark_text_colour,
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Center,
+               HeightRequest = 40,
+               Margin = new Thickness(0, 0, 40, 0)
+          };
+          form.Add(cmbDevices, 1, 3);
+          Grid.SetColumnSpan(cmbDevices, 2);
+
+          imgRemoveDevice = new Label
+          {
+               Text = "\uF1F8",
+               TextColor = dark_text_colour,
+               FontFamily = "FontAwesome",
+               FontSize = 24,
+               HorizontalOptions = LayoutOptions.Center,
+               VerticalOptions = LayoutOptions.Center
+          };
+          form.Add(imgRemoveDevice, 2, 3);
+
+          Button new_device = new Button
+          {
+               HorizontalOptions = LayoutOptions.StartAndExpand,
+               VerticalOptions = LayoutOptions.Center,
+               WidthRequest = 100,
+               Text = "Add Device",
+               HeightRequest = 40,
+               FontSize = 12
+          };
+          new_device.Clicked += NewDevice_Clicked;
+          form.Add(new_device, 3, 3);
+
+          // Fence shape selection, hidden until needed.
+          FenceShape = new Grid
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Center,
+               IsVisible = false,
+               ColumnDefinitions =
+               {
+                    new ColumnDefinition(new GridLength(1, GridUnitType.Star)),
+                    new ColumnDefinition(new GridLength(1, GridUnitType.Star)),
+                    new ColumnDefinition(new GridLength(1, GridUnitType.Star))
+               }
+          };
+
+          Label polygon_label = new Label
+          {
+               HorizontalOptions = LayoutOptions.End,
+               VerticalOptions = LayoutOptions.Center,
+               Text = "Polygon",
+               FontSize = 14,
+               TextColor = Colors.Black,
+               Margin = new Thickness(0, 0, 10, 0)
+          };
+          FenceShape.Add(polygon_label, 0, 0);
+
+          chkCircle = new Switch
+          {
+               HorizontalOptions = LayoutOptions.Center,
+               VerticalOptions = LayoutOptions.Center
+          };
+          chkCircle.Toggled += ChkCircle_Toggled;
+          FenceShape.Add(chkCircle, 1, 0);
+
+          Label circle_label = new Label
+          {
+               HorizontalOptions = LayoutOptions.Start,
+               VerticalOptions = LayoutOptions.Center,
+               Text = "Circle",
+               FontSize = 14,
+               TextColor = Colors.Black,
+               Margin = new Thickness(10, 0, 0, 0)
+          };
+          FenceShape.Add(circle_label, 2, 0);
+
+          form.Add(FenceShape, 0, 4);
+          Grid.SetColumnSpan(FenceShape, 5);
+
+          scroll.Content = form;
+          grdFence.Add(scroll, 0, 0);
+
+          // Save and Cancel buttons.
+          Grid buttons = new Grid
+          {
+               BackgroundColor = white_background_colour,
+               Padding = new Thickness(5, 0, 5, 5),
+               RowDefinitions =
+               {
+                    new RowDefinition(GridLength.Star)
+               },
+               ColumnDefinitions =
+               {
+                    new ColumnDefinition(GridLength.Star),
+                    new ColumnDefinition(GridLength.Star)
+               }
+          };
+
+          Button save = new Button
+          {
+               Text = "Save",
+               HorizontalOptions = LayoutOptions.Fill,
+               HeightRequest = 35,
+               Margin = new Thickness(0, 0, 0, 0)
+          };
+          save.Clicked += Save_Clicked;
+          buttons.Add(save, 0, 0);
+
+          Button cancel = new Button
+          {
+               Text = "Cancel",
+               HorizontalOptions = LayoutOptions.Fill,
+               HeightRequest = 35,
+               Margin = new Thickness(0, 0, 0, 0)
+          };
+          cancel.Clicked += Cancel_Clicked;
+          buttons.Add(cancel, 1, 0);
+
+          grdFence.Add(buttons, 0, 1);
+          panel.Add(grdFence, 0, 1);
+
+          MapGrid.Add(panel, 0, 2);
+          Grid.SetColumnSpan(panel, 3);
+
+          // The Add Device form, hidden until a device is to be added.
+          frmAddDevice = new Frame
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               BackgroundColor = white_background_colour,
+               Margin = new Thickness(50, 200, 50, 200),
+               CornerRadius = 10,
+               BorderColor = Color.FromArgb("#180079"),
+               IsVisible = false,
+               Padding = new Thickness(10)
+          };
+
+          Grid add_device = new Grid
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               RowDefinitions =
+               {
+                    new RowDefinition(GridLength.Star),
+                    new RowDefinition(new GridLength(40))
+               },
+               ColumnDefinitions =
+               {
+                    new ColumnDefinition(GridLength.Star),
+                    new ColumnDefinition(GridLength.Star)
+               }
+          };
+
+          lvwAddDevice = new CollectionView
+          {
+               SelectionMode = SelectionMode.Single,
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               ItemTemplate = new DataTemplate(LoadDeviceItemTemplate)
+          };
+          add_device.Add(lvwAddDevice, 0, 0);
+          Grid.SetColumnSpan(lvwAddDevice, 2);
+
+          Button add = new Button
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               Text = "Add Device",
+               HeightRequest = 40
+          };
+          add.Clicked += AddDevice_Clicked;
+          add_device.Add(add, 0, 1);
+
+          Button cancel_device = new Button
+          {
+               HorizontalOptions = LayoutOptions.Fill,
+               VerticalOptions = LayoutOptions.Fill,
+               Text = "Cancel",
+               HeightRequest = 40
+          };
+          cancel_device.Clicked += CancelDevice_Clicked;
+          add_device.Add(cancel_device, 1, 1);
+
+          frmAddDevice.Content = add_device;
+          MapGrid.Add(frmAddDevice, 0, 0);
+          Grid.SetColumnSpan(frmAddDevice, 3);
+          Grid.SetRowSpan(frmAddDevice, 3);
+
+          // Show the page.
+          Content = MapGrid;
+          Appearing += ContentPage_Appearing;
+     }
+     //===================================================================================================================
+     private void ContentPage_Appearing(object sender, EventArgs e)
+     {
+          // Make it look cool.
+          this.BackgroundColor = (Color)Application.Current.Resources["AccentColour"];
+          // These are reapplied on every appearance so that any change to the resource colours is
+          // picked up.
+          grdFence.BackgroundColor = (Color)Application.Current.Resources["WhiteBackgroundColour"];
+          grdFence.Padding = new Thickness(5, 0, 5, 5);
+
+          // Populate the fences list view.
+          LoadFences();
+
+          // Populate the combobox with device names from the local database.
+          _devices = new List<string>();
+          // Each time the page appears, the device tables and the applicable device list are
+          // rebuilt. Any devices added before the page was left are not kept.
+          TrackServer_Database.Device[] devices = mm.db.Table<TrackServer_Database.Device>().ToArray();
+          foreach (TrackServer_Database.Device device in devices)
+               _devices.Add(device.Name);
+
+          // Create the models for the Add Device page.
+          _allDevices = new ObservableCollection<TrackServer_Database.Device>(devices);
+          // The applicable device list always starts empty, even when an existing fence is about
+          // to be edited.
+          _applicableDevices = new ObservableCollection<TrackServer_Database.Device>();
+
+          // Position the drag bar at the bottom of the screen.
+          boxDrag.TranslationY = webMap.Height - 30;
+     }
+     //===================================================================================================================
+     void LoadFences()
+     {
+          // Load the fences (and track how many and what devices) into the displayable list.
+          this.Items.Clear();
+          // The list is cleared first so that appearing again does not duplicate the fences.
+          List<EditFenceItem> fences = mm.fences.GetFences();
+          foreach (EditFenceItem fence in fences)
+               this.Items.Add(fence);
+     }
+     //===================================================================================================================
+     private void Back_Tapped(object sender, TappedEventArgs e)
+     {
+          // Return to the full screen map when the back button is tapped.
+          Navigation.PopAsync();
+     }
+     //===================================================================================================================
+     private async void NewDevice_Clicked(object sender, EventArgs e)
+     {
+          // Show the Add Device Form.
+          frmAddDevice.IsVisible = true;
+     }
+     //===================================================================================================================
+     private void AddDevice_Clicked(object? sender, EventArgs e)
+     {
+          // Get the database for the selected device.
+          TrackServer_Database.Device? device = _allDevices.Where(d => d.Name == lvwAddDevice.SelectedItems[0].ToString()).FirstOrDefault();
+          // FirstOrDefault yields null when no device has the selected name, and that null would
+          // be added to the list. A selection is required, because SelectedItems[0] throws when
+          // nothing is selected.
+          _applicableDevices.Add(device!);
+
+          // Update the displayed list of applicable device names.
+          cmbDevices.ItemsSource = _applicableDevices.Select(d => d.Name).ToList();
+
+          // Hide the Add Device Form.
+          frmAddDevice.IsVisible = false;
+     }
+     //===================================================================================================================
+     private void CancelDevice_Clicked(object? sender, EventArgs e)
+     {
+          // Hide the Add Device Form.
+          frmAddDevice.IsVisible = false;
+     }
+     //===================================================================================================================
+     private void RemoveDevice_Clicked(object? sender, EventArgs e)
+     {
+          // Find the device in the list whose name matches the picker selected device name and remove it from that list.
+          TrackServer_Database.Device? device = _applicableDevices.Where(d => d.Name == cmbDevices.SelectedItem.ToString()).FirstOrDefault();
+          // The device is matched by name, so if two devices share a name, only the first one is
+          // removed. A picker selection is required before this runs.
+          _applicableDevices.Remove(device!);
+
+          // Update the displayed list of applicable device names.
+          cmbDevices.ItemsSource = _applicableDevices.Select(d => d.Name).ToList();
+     }
+     //===================================================================================================================
+     private void ChkCircle_Toggled(object? sender, ToggledEventArgs e)
+     {
+          // Remove any existing manual fence lines.
+          while (_polylines.Count > 0)
+          {
+               // The first element is removed from both the map and the list on each pass, which
+               // keeps the two collections in step until the list is empty.
+               FenceMap.MapElements.Remove(_polylines[0]);
+               _polylines.RemoveAt(0);
+          }
+
+          // If the user has tapped and there is a start location set, switch
+          // to circle mode by drawing a circle.
+          if (_is_new && _center_location != null)
+               FenceShape.WidthRequest = 20;
+     }
+     //===================================================================================================================
+     private async void Save_Clicked(object? sender, EventArgs e)
+     {
+          // Make sure that the fence has at least a name.
+          if (string.IsNullOrEmpty(txtName.Text))
+          {
+               // Alert the user that the name is blank.
+               await DisplayAlert("Alert", "Name is required!", "Ok");
+               // Nothing is written to the database and the page stays open, so the user can enter
+               // a name and save again.
+               return;
+          }
+
+          // Create a new database object to be returned to the caller.
+          TrackServer_Database.GeoFence fence = new TrackServer_Database.GeoFence();
+
+          // Fill the fences's information with the selected fence. Note that the
+          // selected fence, if any, will have...
+          // 1.  The boundaries array that may be empty but not null.
+          // 2.  The locations array that may be empty but not null.
+          // 3.  The shape list that may be empty but not null.
+          fence.Name = txtName.Text;
+          fence.Description = txtDescription.Text;
+          // The database stores each alert flag as an integer, 1 for on and 0 for off.
+          fence.AlertEnter = (bool)chkEnter.IsToggled ? 1 : 0;
+          fence.AlertExit = (bool)chkExit.IsToggled ? 1 : 0;
+          fence.Boundaries = _boundaries; // Text from map.
+          fence.Locations = _locations; // Text from map.
+          // The Shape is an empty string whenever no fence shape was drawn, whatever the circle
+          // switch says. With a drawn shape, the switch chooses "Circle" over "Polygon".
+          fence.Shape = (FenceShape == null || _has_fence == false) ? "" :
+          (chkCircle.IsToggled ? "Circle" : "Polygon");
+          // The Radius is 0 when no shape was drawn. Otherwise it is derived from the width
+          // request of the shape grid, the same value that the circle toggle sets to 20.
+          fence.Radius = (FenceShape == null || _has_fence == false ? 0 :
+          (FenceShape.WidthRequest == null ? 0 :
+               convert_request_to_miles(FenceShape.WidthRequest)));
+
+          // Get the fence ID.
+          if (this.lvwFences.SelectedItem == null || this._is_new == true)
+               fence.Id = 0;
+          else
+          {
+               // The selected item is cast to GeoFence, so the fence list must be bound to
+               // GeoFence rows for this cast to succeed. The Id of the selected fence links the
+               // update to its existing applications.
+               TrackServer_Database.GeoFence fence1 = (TrackServer_Database.GeoFence)lvwFences.SelectedItem;
+               fence.Id = fence1.Id;
+          }
+
+          // Add the fence.
+          if (this._is_new == true)
+               mm.fences.CreateFenceApplications(fence, _applicableDevices.ToList(), _user);
+          else
+          {
+               // Get the fence application IDs. Those for which an application still exists
+               // must be updated and kept. New one must be added and deleted ones must be removed.
+               List<TrackServer_Database.FenceApplication> fence_applications = mm.db.Table<TrackServer_Database.FenceApplication>().Where(f => f.GeoFenceId == fence.Id).ToList();
+               // When a device keeps its application, that application's Id is removed from this
+               // list. So after the loop, the list and application_deletes describe the same
+               // remaining rows.
+               List<int> fence_application_ids = new List<int>();
+               foreach (TrackServer_Database.FenceApplication fence_application in fence_applications)
+                    fence_application_ids.Add(fence_application.Id);
+
+               // Build a list of devices that need to have new applications created for them.
+               List<TrackServer_Database.Device> new_devices = new List<TrackServer_Database.Device>();
+               // A device already linked to this fence by an existing application is matched by
+               // its DeviceId. Its application stays in the database, and only devices with no
+               // such row are queued for creation.
+               foreach (TrackServer_Database.Device device in _applicableDevices)
+               {
+                    // Add the device to the list of new devices if it does not have an existing application.
+                    if (!fence_applications.Select(fa => fa.DeviceId).Contains(device.Id))
+                         new_devices.Add(device);
+                    else
+                    {
+                         // The user is saving a fence application that existed before, so make sure that it is 
+                         // removed from the list of existing fence applications so that it remains unchanged.
+                         int index = fence_applications.FindIndex(fa => fa.DeviceId == device.Id);
+                         // FindIndex cannot return -1 here, because the device's Id was just found
+                         // among the DeviceIds of fence_applications. Removing the entry keeps it
+                         // out of the delete pass that follows.
+                         int application_id = fence_applications[index].Id;
+                         fence_applications.RemoveAt(index);
+
+                         // The user is saving a fence application that existed before, so make sure that it is 
+                         // removed from the list of existing fence application identifiers so that it remains unchanged.
+                         index = fence_application_ids.FindIndex(fa => fa == application_id);
+                         // The application Id came from the same rows that filled
+                         // fence_application_ids, so it is normally present. The check only stops
+                         // RemoveAt from throwing if the two lists ever disagree.
+                         if (index >= 0)
+                              fence_application_ids.RemoveAt(index);
+                    }
+               }
+
+               // Build a list of fence applications which are to be deleted since they still exist, but the user
+               // has elected to remove the device to which those are applied.
+               List<TrackServer_Database.FenceApplication> application_deletes = new List<TrackServer_Database.FenceApplication>();
+               // Only the rows whose device was not matched above are left in fence_applications,
+               // so every row reached here belongs to a device that is no longer applicable.
+               foreach (TrackServer_Database.FenceApplication fence_application in fence_applications)
+               {
+                    // The database still has these fence applications so add them to the list for deletion.
+                    if (!_applicableDevices.Select(d => d.Id).Contains(fence_application.DeviceId))
+                         application_deletes.Add(fence_application);
+               }
+
+               // Create additional fence applications and delete the ones that were removed.
+               // Any application that was not newly created or deleted remains untouched.
+               mm.fences.UpdateFenceApplications(new_devices.ToList(), application_deletes, fence_application_ids, fence);
+          }
+
+          // Go back to the full-screen map.
+          Navigation.PopAsync();
+     }
+     //===================================================================================================================
+     private void Cancel_Clicked(object? sender, EventArgs e)
+     {
+          // Discard all changes to the fences and go back to the full-screen map.
+          Navigation.PopAsync();
+     }
+     //===================================================================================================================
+}

@@ -1,0 +1,13 @@
+namespace SolbeTro
+{
+    public class LogModel
+    {
+        /// <summary>
+        /// Holds timestamp as preformatted text, so entries sort textually, not chronologically.
+        /// </summary>
+        public string LoggedAt { get; set; }
+        public string Message { get; set; }
+
+        public LogItemTypeEnum LogType { get; set; }
+    }
+}

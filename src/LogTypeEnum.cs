@@ -1,0 +1,8 @@
+namespace SolbeTro
+{
+	public enum LogTypeEnum
+	{
+		ErrorLog = 0,
+		CallLog = 1
+	}
+}
