@@ -261,7 +261,7 @@ public partial class AltLoginPage : ContentPage
             lblError.IsVisible = false;
             LoginResult lLogin = await App.Api.Login(Username, Password, RememberMe);
 
-            if (lLogin == LoginResult.OK)
+            if (lLogin == LoginResult.Success)
             {
                 // Called again after login because CurrentLogin may now carry BLE details that the
                 // saved account lacked.

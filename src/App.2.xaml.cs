@@ -16,6 +16,23 @@ public partial class App : Application
       return "iVBORw0KGgoAAAANSUhEUgAAABAAAAAQCAYAAAAf8/9hAAAAAXNSR0IArs4c6QAAAARnQU1BAACxjwv8YQUAAAAZdEVYdFNvZnR3YXJlAEFkb2JlIEltYWdlUmVhZHlxyWU8AAABVklEQVQ4T2NgoBb49u2bAhA3AHEBEAtgMxckDsTzgXg/FCeA1QE5Dh9fPv9/cfYEMAby76MbAuQHfHjx7P2Zvqb/Dw/tAak5D1cDMhWkcaEaLxgfaywGKVgPNRxka/+z86f+r3HQ+r/R1/I/yCCgmAHclegGgAyB2gLy0v1rK+b/X2YsA8Ygg0CuQfEizAsg02GuACkGeQvkGpgY1NACrOEONCQBpAHdEJhmkCtALsUbadgMARlwsCQFNdBwmULAgP2EbO9/fecmIS/g9P98UOiCAg7mZ1BYgMIEFO8gMaQYQEQfNJ6xaobGdQAowYACEGQIKB18eP4UNZGBogZmK8wmkM2gqEVKSPNB6kCu2BblDk9k4DCBORHNmZA0jgRAeQSWGkF6QAEOloaZjORHDM0wc0CuAnkNFD63Nq6AJGeQSUAM4oBwA96oAkoC1YByLSgjgdMGAMawzuFtEcQtAAAAAElFTkSuQmCC";
   }
 
+  /// <summary>
+  /// Blank placeholder art for the map type and history icons, which the app does not ship.
+  /// </summary>
+  const string BlankBase64 = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=";
+
+  public static String SatelliteBase64(bool IsSatellite)
+  {
+    return BlankBase64;
+  }
+
+  public static String StartBase64 { get { return BlankBase64; } }
+  public static String StopBase64 { get { return BlankBase64; } }
+  public static String HeartbeatBase64 { get { return BlankBase64; } }
+  public static String PluggedInBase64 { get { return BlankBase64; } }
+  public static String UnpluggedBase64 { get { return BlankBase64; } }
+  public static String PositionBase64 { get { return BlankBase64; } }
+
   public static BrandEnum Brand { get; set; }
   public static String? OneSignalAppID { get; set; }
   

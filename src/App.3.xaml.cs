@@ -43,11 +43,7 @@ namespace SolbeTro
             buttonStyle.Setters.Add(new Setter { Property = Button.TextColorProperty, Value = new DynamicResource("ButtTextColor") });
             this.Resources.Add(buttonStyle);
 
-            DataTemplate choiceTemplate = new DataTemplate();
-            ChoiceTemplateLoader choiceLoader = new ChoiceTemplateLoader();
-            choiceLoader.parentValues = new object[] { choiceTemplate, this };
-            choiceLoader.root = this;
-            choiceTemplate.LoadTemplate = choiceLoader.LoadDataTemplate;
+            DataTemplate choiceTemplate = CreateSelectionCellTemplate();
             this.Resources.Add("choiceTemplate", choiceTemplate);
 
             DataTemplate textTemplate = new DataTemplate();
@@ -57,18 +53,10 @@ namespace SolbeTro
             textTemplate.LoadTemplate = textLoader.LoadDataTemplate;
             this.Resources.Add("textTemplate", textTemplate);
 
-            DataTemplate switchTemplate = new DataTemplate();
-            SwitchTemplateLoader switchLoader = new SwitchTemplateLoader();
-            switchLoader.parentValues = new object[] { switchTemplate, this };
-            switchLoader.root = this;
-            switchTemplate.LoadTemplate = switchLoader.LoadDataTemplate;
+            DataTemplate switchTemplate = CreateSwitchCellTemplate();
             this.Resources.Add("switchTemplate", switchTemplate);
 
-            DataTemplate headingTemplate = new DataTemplate();
-            HeadingTemplateLoader headingLoader = new HeadingTemplateLoader();
-            headingLoader.parentValues = new object[] { headingTemplate, this };
-            headingLoader.root = this;
-            headingTemplate.LoadTemplate = headingLoader.LoadDataTemplate;
+            DataTemplate headingTemplate = CreateHeaderCellTemplate();
             this.Resources.Add("headingTemplate", headingTemplate);
         }
     }

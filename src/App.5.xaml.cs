@@ -6,12 +6,14 @@ namespace SolbeTro
 {
     public partial class App : global::Microsoft.Maui.Controls.Application
     {
-        private sealed class LabeledEntryCellTemplate
+        private sealed class TextTemplateLoader
         {
             /// <summary>
             /// Must be assigned before LoadDataTemplate runs, or the resource lookups throw.
             /// </summary>
             public App root;
+
+            public object[] parentValues;
 
             /// <summary>
             /// Each call builds a new cell tree, so no controls are shared between cells.

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using System;
-using SolbeTro.HttpServices;
 using SolbeTro.Interfaces;
-using SolbeTro.Model;
 using SolbeTro.Services;
 using SolbeTro.Views;
 using Microsoft.Maui.ApplicationModel;
@@ -18,22 +16,25 @@ namespace SolbeTro
         public static volatile string OneSignalPlayerId = "";
         public int SyncPeriod = 30;
 
-        public App()
-        {
-            InitializeComponent();
-
-            // Unspecified makes the app follow the device's light or dark setting.
-            App.Current.UserAppTheme = AppTheme.Unspecified;
-        }
-
         protected override Window CreateWindow(IActivationState? activationState)
         {
-            // An empty PIN opens the main page directly; any other value sends the user through
+            // An empty PIN opens the login page directly; any other value sends the user through
             // the PIN login page first.
-            if (Services.SettingsService.Current.UserPin.Equals(""))
-                return new Window(new MainPage());
+            if (SolbeTro.Services.SettingsService.Current.UserPin.Equals(""))
+                return new Window(LoginPage());
             else
                 return new Window(new LoginPinPage(false));
+        }
+
+        /// <summary>
+        /// Loads the cache, whose "App Settings Enabled" switch turns on every AppSettingsEnum
+        /// setting, and gives the login page those settings choose.
+        /// </summary>
+        public Page LoginPage()
+        {
+            Api.Storage.LoadFromStorage().Wait();
+            mAppSettings = Api.Cache.AppSettings ? (int)(AppSettingsEnum.AltLogin | AppSettingsEnum.UserMessages | AppSettingsEnum.Fences) : 0;
+            return AltLoginEnabled ? new AltLoginPage() : new MainPage();
         }
 
         protected override void OnAppLinkRequestReceived(Uri uri)

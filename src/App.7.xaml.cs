@@ -2,11 +2,6 @@ namespace SolbeTro;
 
 public partial class App : Application
 {
-	public App()
-	{
-		InitializeComponent();
-	}
-
 	public DataTemplate CreateHeaderCellTemplate()
 	{
 		// The factory runs once per cell, so every header gets its own label and grid.

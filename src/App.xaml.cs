@@ -13,8 +13,6 @@ namespace SolbeTro
         Coordinates mLocation;
         int mAppSettings;
 
-        public static BrandEnum Brand { get; set; }
-
         public event CurrentLocationChangedHandler CurrentLocationChanged;
         public event EventHandler ZoomUpdated;
         private static bool isAppOpen = false;
@@ -60,11 +58,8 @@ namespace SolbeTro
             SetTheme(Brand.ToString());
 
             Api = new ApiAccess();
-            
-            MainPage = new MainPage();
-            
-            // Instance is only assigned after MainPage is built, so code run during page
-            // construction sees the previous or null Instance.
+            LocationProvider = new LocationService();
+
             Instance = this;
             
       
@@ -111,12 +106,6 @@ namespace SolbeTro
         }
 
        
-
-        protected override void OnStart()
-        {
-
-         
-        }
 
         protected override void OnSleep()
         {
@@ -251,9 +240,23 @@ namespace SolbeTro
             return null;
         }
 
+        /// <summary>
+        /// Writes the User's details to UserInfo.json beside TSStorage.json, where Load reads them.
+        /// </summary>
         public static async void Save(string value)
         {
+            try
+            {
+                var storageFolder = Path.Combine(FileSystem.AppDataDirectory, "Storage");
+                Directory.CreateDirectory(storageFolder);
+                File.WriteAllText(Path.Combine(storageFolder, "UserInfo.json"), value);
+            }
+            catch (Exception)
+            {
+            }
         }
+
+        public static bool CorruptedStorageFlag { get; set; }
 
         async static Task<string> LoadInternal(string name)
         {
@@ -264,7 +267,7 @@ namespace SolbeTro
             {
                 var documentsDirectory = Path.Combine(FileSystem.AppDataDirectory, "Storage");
 
-                var filePath = Path.Combine(documentsDirectory, "TSStorage.json");
+                var filePath = Path.Combine(documentsDirectory, name + ".json");
 
                 // A missing file returns an empty string, distinct from the null returned by Load
                 // on failure.

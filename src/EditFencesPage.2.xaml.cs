@@ -15,7 +15,7 @@ public partial class EditFencesPage : ContentPage
      private Label imgBack;
      private Label lblTitle;
      private Image imgNew;
-     private WebView webMap;
+     private Microsoft.Maui.Controls.WebView webMap;
      private BoxView boxDrag;
      private CollectionView lvwFences;
      private Grid grdFence;
@@ -110,7 +110,7 @@ public partial class EditFencesPage : ContentPage
           MapGrid.Add(imgNew, 2, 0);
 
           // The map.
-          webMap = new WebView
+          webMap = new Microsoft.Maui.Controls.WebView
           {
                HorizontalOptions = LayoutOptions.Fill,
                VerticalOptions = LayoutOptions.Fill
@@ -497,19 +497,20 @@ public partial class EditFencesPage : ContentPage
           // Populate the fences list view.
           LoadFences();
 
-          // Populate the combobox with device names from the local database.
+          // Populate the combobox with the account's device names.
           _devices = new List<string>();
           // Each time the page appears, the device tables and the applicable device list are
           // rebuilt. Any devices added before the page was left are not kept.
-          TrackServer_Database.Device[] devices = mm.db.Table<TrackServer_Database.Device>().ToArray();
-          foreach (TrackServer_Database.Device device in devices)
+          CMDevice[] devices = App.Api.Devices.ToArray();
+          foreach (CMDevice device in devices)
                _devices.Add(device.Name);
 
           // Create the models for the Add Device page.
-          _allDevices = new ObservableCollection<TrackServer_Database.Device>(devices);
+          _allDevices = new ObservableCollection<CMDevice>(devices);
+          lvwAddDevice.ItemsSource = _devices;
           // The applicable device list always starts empty, even when an existing fence is about
           // to be edited.
-          _applicableDevices = new ObservableCollection<TrackServer_Database.Device>();
+          _applicableDevices = new ObservableCollection<CMDevice>();
 
           // Position the drag bar at the bottom of the screen.
           boxDrag.TranslationY = webMap.Height - 30;
@@ -520,15 +521,15 @@ public partial class EditFencesPage : ContentPage
           // Load the fences (and track how many and what devices) into the displayable list.
           this.Items.Clear();
           // The list is cleared first so that appearing again does not duplicate the fences.
-          List<EditFenceItem> fences = mm.fences.GetFences();
-          foreach (EditFenceItem fence in fences)
+          List<Fence> fences = App.Api.Fences ?? new List<Fence>();
+          foreach (Fence fence in fences)
                this.Items.Add(fence);
      }
      //===================================================================================================================
      private void Back_Tapped(object sender, TappedEventArgs e)
      {
           // Return to the full screen map when the back button is tapped.
-          Navigation.PopAsync();
+          Application.Current.MainPage.Navigation.PopModalAsync();
      }
      //===================================================================================================================
      private async void NewDevice_Clicked(object sender, EventArgs e)
@@ -540,9 +541,9 @@ public partial class EditFencesPage : ContentPage
      private void AddDevice_Clicked(object? sender, EventArgs e)
      {
           // Get the database for the selected device.
-          TrackServer_Database.Device? device = _allDevices.Where(d => d.Name == lvwAddDevice.SelectedItems[0].ToString()).FirstOrDefault();
+          CMDevice? device = _allDevices.Where(d => d.Name == lvwAddDevice.SelectedItem.ToString()).FirstOrDefault();
           // FirstOrDefault yields null when no device has the selected name, and that null would
-          // be added to the list. A selection is required, because SelectedItems[0] throws when
+          // be added to the list. A selection is required, because SelectedItem is null when
           // nothing is selected.
           _applicableDevices.Add(device!);
 
@@ -562,7 +563,7 @@ public partial class EditFencesPage : ContentPage
      private void RemoveDevice_Clicked(object? sender, EventArgs e)
      {
           // Find the device in the list whose name matches the picker selected device name and remove it from that list.
-          TrackServer_Database.Device? device = _applicableDevices.Where(d => d.Name == cmbDevices.SelectedItem.ToString()).FirstOrDefault();
+          CMDevice? device = _applicableDevices.Where(d => d.Name == cmbDevices.SelectedItem.ToString()).FirstOrDefault();
           // The device is matched by name, so if two devices share a name, only the first one is
           // removed. A picker selection is required before this runs.
           _applicableDevices.Remove(device!);
@@ -586,6 +587,7 @@ public partial class EditFencesPage : ContentPage
           // to circle mode by drawing a circle.
           if (_is_new && _center_location != null)
                FenceShape.WidthRequest = 20;
+          SwitchShape();
      }
      //===================================================================================================================
      private async void Save_Clicked(object? sender, EventArgs e)
@@ -600,115 +602,59 @@ public partial class EditFencesPage : ContentPage
                return;
           }
 
-          // Create a new database object to be returned to the caller.
-          TrackServer_Database.GeoFence fence = new TrackServer_Database.GeoFence();
+          // The shape drawn on the web map, if any; without one the fence keeps its own.
+          Fence? shape = await GetActiveFence();
+          _has_fence = shape != null && shape.Path.Count > 0;
 
-          // Fill the fences's information with the selected fence. Note that the
-          // selected fence, if any, will have...
-          // 1.  The boundaries array that may be empty but not null.
-          // 2.  The locations array that may be empty but not null.
-          // 3.  The shape list that may be empty but not null.
+          // Create the fence object to be sent to the server.
+          Fence fence = new Fence();
+
           fence.Name = txtName.Text;
           fence.Description = txtDescription.Text;
-          // The database stores each alert flag as an integer, 1 for on and 0 for off.
+          // The server stores each alert flag as an integer, 1 for on and 0 for off.
           fence.AlertEnter = (bool)chkEnter.IsToggled ? 1 : 0;
           fence.AlertExit = (bool)chkExit.IsToggled ? 1 : 0;
-          fence.Boundaries = _boundaries; // Text from map.
-          fence.Locations = _locations; // Text from map.
-          // The Shape is an empty string whenever no fence shape was drawn, whatever the circle
-          // switch says. With a drawn shape, the switch chooses "Circle" over "Polygon".
-          fence.Shape = (FenceShape == null || _has_fence == false) ? "" :
+          fence.Path = _has_fence ? shape!.Path : ((mEditFence ?? mNewFence)?.Path ?? new List<Location>());
+          // With a drawn shape, the switch chooses "Circle" over "Polygon".
+          fence.Shape = (FenceShape == null || _has_fence == false) ? ((mEditFence ?? mNewFence)?.Shape ?? "") :
           (chkCircle.IsToggled ? "Circle" : "Polygon");
-          // The Radius is 0 when no shape was drawn. Otherwise it is derived from the width
-          // request of the shape grid, the same value that the circle toggle sets to 20.
-          fence.Radius = (FenceShape == null || _has_fence == false ? 0 :
-          (FenceShape.WidthRequest == null ? 0 :
-               convert_request_to_miles(FenceShape.WidthRequest)));
+          fence.Radius = _has_fence ? shape!.Radius : ((mEditFence ?? mNewFence)?.Radius ?? 0);
+          fence.RadiusMetres = _has_fence ? shape!.RadiusMetres : ((mEditFence ?? mNewFence)?.RadiusMetres ?? 0);
+          fence.Devices = _applicableDevices.Select(d => d.dbID).ToList();
 
           // Get the fence ID.
           if (this.lvwFences.SelectedItem == null || this._is_new == true)
-               fence.Id = 0;
+               fence.DBID = 0;
           else
           {
-               // The selected item is cast to GeoFence, so the fence list must be bound to
-               // GeoFence rows for this cast to succeed. The Id of the selected fence links the
-               // update to its existing applications.
-               TrackServer_Database.GeoFence fence1 = (TrackServer_Database.GeoFence)lvwFences.SelectedItem;
-               fence.Id = fence1.Id;
+               // The Id of the selected fence links the update to its existing applications.
+               Fence fence1 = (Fence)lvwFences.SelectedItem;
+               fence.DBID = fence1.DBID;
           }
 
-          // Add the fence.
+          // Add the fence, or update it with the devices it now applies to.
+          bool saved;
           if (this._is_new == true)
-               mm.fences.CreateFenceApplications(fence, _applicableDevices.ToList(), _user);
+               saved = await App.Api.CreateFenceApplications(fence);
           else
+               saved = await App.Api.UpdateFenceApplications(fence);
+          if (!saved)
           {
-               // Get the fence application IDs. Those for which an application still exists
-               // must be updated and kept. New one must be added and deleted ones must be removed.
-               List<TrackServer_Database.FenceApplication> fence_applications = mm.db.Table<TrackServer_Database.FenceApplication>().Where(f => f.GeoFenceId == fence.Id).ToList();
-               // When a device keeps its application, that application's Id is removed from this
-               // list. So after the loop, the list and application_deletes describe the same
-               // remaining rows.
-               List<int> fence_application_ids = new List<int>();
-               foreach (TrackServer_Database.FenceApplication fence_application in fence_applications)
-                    fence_application_ids.Add(fence_application.Id);
-
-               // Build a list of devices that need to have new applications created for them.
-               List<TrackServer_Database.Device> new_devices = new List<TrackServer_Database.Device>();
-               // A device already linked to this fence by an existing application is matched by
-               // its DeviceId. Its application stays in the database, and only devices with no
-               // such row are queued for creation.
-               foreach (TrackServer_Database.Device device in _applicableDevices)
-               {
-                    // Add the device to the list of new devices if it does not have an existing application.
-                    if (!fence_applications.Select(fa => fa.DeviceId).Contains(device.Id))
-                         new_devices.Add(device);
-                    else
-                    {
-                         // The user is saving a fence application that existed before, so make sure that it is 
-                         // removed from the list of existing fence applications so that it remains unchanged.
-                         int index = fence_applications.FindIndex(fa => fa.DeviceId == device.Id);
-                         // FindIndex cannot return -1 here, because the device's Id was just found
-                         // among the DeviceIds of fence_applications. Removing the entry keeps it
-                         // out of the delete pass that follows.
-                         int application_id = fence_applications[index].Id;
-                         fence_applications.RemoveAt(index);
-
-                         // The user is saving a fence application that existed before, so make sure that it is 
-                         // removed from the list of existing fence application identifiers so that it remains unchanged.
-                         index = fence_application_ids.FindIndex(fa => fa == application_id);
-                         // The application Id came from the same rows that filled
-                         // fence_application_ids, so it is normally present. The check only stops
-                         // RemoveAt from throwing if the two lists ever disagree.
-                         if (index >= 0)
-                              fence_application_ids.RemoveAt(index);
-                    }
-               }
-
-               // Build a list of fence applications which are to be deleted since they still exist, but the user
-               // has elected to remove the device to which those are applied.
-               List<TrackServer_Database.FenceApplication> application_deletes = new List<TrackServer_Database.FenceApplication>();
-               // Only the rows whose device was not matched above are left in fence_applications,
-               // so every row reached here belongs to a device that is no longer applicable.
-               foreach (TrackServer_Database.FenceApplication fence_application in fence_applications)
-               {
-                    // The database still has these fence applications so add them to the list for deletion.
-                    if (!_applicableDevices.Select(d => d.Id).Contains(fence_application.DeviceId))
-                         application_deletes.Add(fence_application);
-               }
-
-               // Create additional fence applications and delete the ones that were removed.
-               // Any application that was not newly created or deleted remains untouched.
-               mm.fences.UpdateFenceApplications(new_devices.ToList(), application_deletes, fence_application_ids, fence);
+               await DisplayAlert("", "Unable to save the fence at the moment", "OK");
+               return;
           }
 
-          // Go back to the full-screen map.
-          Navigation.PopAsync();
+          // Reload the list, then go back to the full-screen map.
+          await App.Api.GetFences();
+          LoadFences();
+          await Application.Current.MainPage.Navigation.PopModalAsync();
      }
      //===================================================================================================================
      private void Cancel_Clicked(object? sender, EventArgs e)
      {
           // Discard all changes to the fences and go back to the full-screen map.
-          Navigation.PopAsync();
+          CancelEdit();
+          Application.Current.MainPage.Navigation.PopModalAsync();
      }
      //===================================================================================================================
 }

@@ -2,15 +2,148 @@ using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Maps;
 using Newtonsoft.Json.Linq;
 using CommunityToolkit.Maui.Alerts;
-using Shared;
 using System.Threading.Tasks;
 using System.IO;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
+using System.Collections.ObjectModel;
 
 namespace SolbeTro;
 
 public partial class EditFencesPage : ContentPage
 {
+    private bool mPageReady;
+    private Fence? mNewFence;
+    private Fence? mEditFence;
+    private Coordinates? mPosition;
+    private double mPanStart;
+    private List<string> _devices = new List<string>();
+    private ObservableCollection<CMDevice> _allDevices = new ObservableCollection<CMDevice>();
+    private ObservableCollection<CMDevice> _applicableDevices = new ObservableCollection<CMDevice>();
+    private List<MapElement> _polylines = new List<MapElement>();
+    private Microsoft.Maui.Controls.Maps.Map FenceMap;
+    private bool _is_new;
+    private bool _has_fence;
+    private Location? _center_location;
+
+    /// <summary>
+    /// True once the web map holds a new shape to edit.
+    /// </summary>
+    public bool IsEditing { get; set; }
+
+    /// <summary>
+    /// The fences lvwFences lists.
+    /// </summary>
+    public ObservableCollection<Fence> Items { get; } = new ObservableCollection<Fence>();
+
+    /// <summary>
+    /// Opens the editor on the account's fences, with the web map centred on Position when given.
+    /// </summary>
+    public EditFencesPage(List<Fence> Fences, Coordinates Position) : this()
+    {
+        mPosition = Position;
+        lvwFences.ItemsSource = Items;
+        lvwFences.SelectionChanged += LvwFences_SelectionChanged;
+
+        TapGestureRecognizer lNewTap = new TapGestureRecognizer();
+        lNewTap.Tapped += New_Tapped;
+        imgNew.GestureRecognizers.Add(lNewTap);
+        TapGestureRecognizer lRemoveTap = new TapGestureRecognizer();
+        lRemoveTap.Tapped += RemoveDevice_Clicked;
+        imgRemoveDevice.GestureRecognizers.Add(lRemoveTap);
+
+        webMap.Navigated += (s, e) => mPageReady = e.Result == WebNavigationResult.Success;
+        webMap.Source = new HtmlWebViewSource() { Html = MapHtml(Fences, Position) };
+    }
+
+    /// <summary>
+    /// The web map the scripts run in, shipped with the app, given the fences and the centre.
+    /// </summary>
+    private static string MapHtml(List<Fence> Fences, Coordinates? Position)
+    {
+        using var lStream = typeof(EditFencesPage).Assembly.GetManifestResourceStream("fencemap.html")!;
+        string lHtml = new StreamReader(lStream).ReadToEnd();
+        string lCentre = Newtonsoft.Json.JsonConvert.SerializeObject(new { lat = Position?.Latitude ?? 0, lng = Position?.Longitude ?? 0 });
+        return lHtml.Replace("/*FENCES*/[]", Newtonsoft.Json.JsonConvert.SerializeObject(Fences ?? new List<Fence>())).Replace("/*CENTRE*/{}", lCentre);
+    }
+
+    private object LoadFenceItemTemplate()
+    {
+        Label lName = new Label() { FontSize = 16, Padding = new Thickness(10, 8) };
+        lName.SetBinding(Label.TextProperty, "Name");
+        return lName;
+    }
+
+    private object LoadDeviceItemTemplate()
+    {
+        Label lName = new Label() { FontSize = 16, Padding = new Thickness(10, 8) };
+        lName.SetBinding(Label.TextProperty, ".");
+        return lName;
+    }
+
+    /// <summary>
+    /// The panel below the map follows the finger while it is dragged.
+    /// </summary>
+    private void LPan_PanUpdated(object? sender, PanUpdatedEventArgs e)
+    {
+        if (sender is not View lPanel)
+            return;
+        if (e.StatusType == GestureStatus.Started)
+            mPanStart = lPanel.TranslationY;
+        else if (e.StatusType == GestureStatus.Running)
+            lPanel.TranslationY = mPanStart + e.TotalY;
+    }
+
+    /// <summary>
+    /// A fence picked in the list fills the form and is shown for editing on the web map.
+    /// </summary>
+    private void LvwFences_SelectionChanged(object? sender, SelectionChangedEventArgs e)
+    {
+        if (lvwFences.SelectedItem is not Fence lFence)
+            return;
+
+        _is_new = false;
+        mNewFence = null;
+        mEditFence = lFence;
+        txtName.Text = lFence.Name;
+        txtDescription.Text = lFence.Description;
+        chkEnter.IsToggled = lFence.AlertEnter == 1;
+        chkExit.IsToggled = lFence.AlertExit == 1;
+        chkCircle.IsToggled = lFence.Shape == "Circle";
+        _applicableDevices.Clear();
+        foreach (CMDevice lDevice in _allDevices.Where(d => lFence.Devices.Contains(d.dbID)))
+            _applicableDevices.Add(lDevice);
+        cmbDevices.ItemsSource = _applicableDevices.Select(d => d.Name).ToList();
+        grdFence.IsVisible = true;
+        EditFence(lFence);
+    }
+
+    /// <summary>
+    /// Asks the new fence's shape and where it goes, then starts it on the web map.
+    /// </summary>
+    private async void New_Tapped(object? sender, TappedEventArgs e)
+    {
+        string lShape = await DisplayActionSheet("New fence", "Cancel", null, "Circle", "Polygon", "Marker");
+        if (lShape != "Circle" && lShape != "Polygon" && lShape != "Marker")
+            return;
+        string lUsePostcode = await DisplayActionSheet("Place the fence", "Cancel", null, "Search for a postcode", "At the map centre");
+
+        Location lCentre = await GetPosition() ?? new Location(mPosition?.Latitude ?? 0, mPosition?.Longitude ?? 0);
+        mEditFence = null;
+        mNewFence = new Fence() { Shape = lShape, RadiusMetres = 100, Path = new List<Location>() { lCentre } };
+        _center_location = lCentre;
+        _is_new = true;
+        lvwFences.SelectedItem = null;
+        txtName.Text = "";
+        txtDescription.Text = "";
+        chkEnter.IsToggled = false;
+        chkExit.IsToggled = false;
+        chkCircle.IsToggled = lShape == "Circle";
+        _applicableDevices.Clear();
+        cmbDevices.ItemsSource = new List<string>();
+        grdFence.IsVisible = true;
+        NewFence(lShape, lUsePostcode);
+    }
+
     /// <summary>
     /// Reads the web map's centre. Returns null if the page is not ready, the script returns
     /// nothing or no comma, or parsing throws.

@@ -79,7 +79,7 @@ public partial class HistoryPage : ContentPage
     }
     private void DtpHistory_OkPressed(object sender, DateChangedEventArgs e)
     {
-        GetHistory(dtpHistory.Date);
+        GetHistory(dtpHistory.Date.Value);
     }
     private void DtpHistory_HandlerChanged(object sender, EventArgs e)
     {
@@ -284,7 +284,7 @@ public partial class HistoryPage : ContentPage
     {
         lblFilter.Text = e.Value ? "Start/Stop" : "All";
         IsStartStopOnly = (e.Value);
-        GetHistory(dtpHistory.Date);
+        GetHistory(dtpHistory.Date.Value);
     }
     private void ContentPage_Disappearing(object sender, EventArgs e)
     {

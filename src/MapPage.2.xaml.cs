@@ -13,6 +13,7 @@ public partial class MapPage : ContentPage
 	public MapPage()
 	{
 		InitializeComponent();
+		LoadPage();
 	}
 
 	/// <summary>

@@ -15,13 +15,14 @@ using OneSignalSDK.DotNet.Core.Iam;
 using System.Reflection.Metadata;
 using Microsoft.Maui.ApplicationModel;
 using System.Security.Policy;
+#if ANDROID
 using static Java.Util.Jar.Attributes;
+#endif
 using System.Numerics;
 
 
 namespace SolbeTro;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class MapPage : ContentPage
 {
     private Grid MainGrid;

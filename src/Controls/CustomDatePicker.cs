@@ -1,6 +1,8 @@
+#if ANDROID
 using Android.App;
 using Android.Content;
 using Android.Widget;
+#endif
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Platform;
 using System;
@@ -25,7 +27,9 @@ public class CustomDatePicker : Microsoft.Maui.Controls.DatePicker
             // Before a handler is attached there is no platform view, and the call does nothing.
             if (platformDatePicker == null)
                 return;
+#if ANDROID
             platformDatePicker.PerformClick();
+#endif
         }
         catch (Exception ex)
         {
@@ -86,6 +90,7 @@ public class CustomDatePicker : Microsoft.Maui.Controls.DatePicker
     }
 }
 
+#if ANDROID
 /// <summary>
 /// Handler that shows its own DatePickerDialog on tap, so the OK and Cancel buttons can be coloured
 /// and OK always notifies the control.
@@ -198,3 +203,4 @@ public class CustomDatePickerHandler : DatePickerHandler
         ["DatePicker"] = MapDatePicker
     };
 }
+#endif

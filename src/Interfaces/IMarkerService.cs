@@ -1,4 +1,4 @@
-using Microsoft.Maui.Controls.Maps;
+using Microsoft.Maui.Controls.Maps; using Microsoft.Maui.Maps;
 using CommunityToolkit.Maui.Storage;
 using SolbeTro.Classes;
 using SolbeTro.Models;

@@ -5,7 +5,9 @@ using System.Runtime.InteropServices.JavaScript;
 using SolbeTro.Interfaces;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using System.Text;
+#if ANDROID
 using Android.Media.Browse;
+#endif
 
 namespace SolbeTro.Utils
 {

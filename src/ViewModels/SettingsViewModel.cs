@@ -2,7 +2,9 @@ using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Extensions;
 using Microsoft.Maui;
 
+#if ANDROID
 using TrackServerTrack.Platforms.Android.Utils;
+#endif
 using SolbeTro.Classes;
 using SolbeTro.Models;
 using SolbeTro.Utils;
@@ -17,23 +19,33 @@ using Location = Microsoft.Maui.Devices.Sensors.Location;
 using Newtonsoft.Json;
 using CommunityToolkit.Maui.ImageSources;
 using CommunityToolkit.Mvvm.Input;
+#if ANDROID
 using Xamarin.Google.Crypto.Tink.Prf;
 using Android.Media.Browse;
 using SolbeTro.Platforms.Android.Interfaces;
 using Android.Locations;
 using Kotlin.Properties;
 using static Xamarin.Google.Crypto.Tink.Hybrid.HpkeParamsKem;
+#endif
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Maui.Alerts;
+#if ANDROID
 using AndroidX.AppCompat.Graphics.Drawable;
 using Bumptech.Glide.Manager;
+#endif
 using Microsoft.Maui.Hosting;
+#if ANDROID
 using SolbeTro.Platforms.Android.Utils;
+#endif
 using SolbeTro.Interfaces;
+#if ANDROID
 using SolbeTro.Platforms.Android;
+#endif
 using Microsoft.Maui.Platform;
+#if ANDROID
 using Android.Icu.Number;
 using AndroidX.Core.View;
+#endif
 
 namespace SolbeTro.ViewModels
 {

@@ -1,10 +1,12 @@
-using CommunityToolkit.Maui;
+using CommunityToolkit.Maui; using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Maps;
 using Newtonsoft.Json;
 using System.Globalization;
 using System.Timers;
+#if ANDROID
 using TrackServerTrack.Platforms.Android.Utils;
+#endif
 using SolbeTro.Classes;
 using Map = Microsoft.Maui.Controls.Maps.Map;
 using Timer = System.Timers.Timer;
@@ -26,7 +28,8 @@ public partial class UsedMap : ContentView
     {
         // The map comes from DependencyService. When it is null, no handlers are attached and
         // nothing is added to the container.
-        theMap = DependencyService.Get<IMap>() as Map;
+        Content = mapContainer = new StackLayout();
+        theMap = DependencyService.Get<Microsoft.Maui.Maps.IMap>() as Map;
         if (theMap != null)
         {
             theMap.SelectedPinChanged += OnMapSelectionChanged;

@@ -1,3 +1,4 @@
+#if ANDROID
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -18,3 +19,4 @@ namespace SolbeTro.Platforms.Droid
     }
 
 }
+#endif

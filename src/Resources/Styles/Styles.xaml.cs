@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace SolbeTro.Resources.Styles
 {
-    [XamlFilePath("Resources\\Styles\\Styles.xaml")]
     public partial class Styles : ResourceDictionary
     {
         /// <summary>

@@ -2,9 +2,9 @@ using Microsoft.Maui.Controls;
 
 namespace SolbeTro.Resources.Styles;
 
-public partial class TrackServerTheme : ResourceDictionary
+public partial class GardaRixTheme : ResourceDictionary
 {
-    public TrackServerTheme()
+    public GardaRixTheme()
     {
         // Loads the XAML colours and brushes into this dictionary; without it the dictionary stays
         // empty.

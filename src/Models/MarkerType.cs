@@ -1,0 +1,7 @@
+namespace SolbeTro.Models
+{
+    public enum MarkerType
+    {
+        UserMarker
+    }
+}
