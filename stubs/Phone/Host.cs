@@ -83,6 +83,7 @@ namespace Phone
             {
                 Ui.Pump(TimeSpan.FromMilliseconds(Seconds > 0 ? Seconds * 1000 : 400), TimeSpan.FromSeconds(Math.Max(Seconds, 20)));
                 Seconds = 0;
+                HookDialogs();
                 Page lShown = Shown;
                 if (lShown == mShown)
                     break;
@@ -110,13 +111,20 @@ namespace Phone
             Settle();
         }
 
+        /// <summary>
+        /// Answers the window's dialogs; MAUI drops the answerer when the window's page changes, so
+        /// it is set again each time the screen settles.
+        /// </summary>
         void HookDialogs()
         {
-            Type lInterface = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription");
             object lManager = typeof(Window).GetProperty("AlertManager", All).GetValue(Window);
+            FieldInfo lField = lManager.GetType().GetField("_subscription", All);
+            if (lField.GetValue(lManager) is DialogProxy)
+                return;
+            Type lInterface = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription");
             DialogProxy lProxy = (DialogProxy)DispatchProxy.Create(lInterface, typeof(DialogProxy));
             lProxy.Host = this;
-            lManager.GetType().GetField("_subscription", All).SetValue(lManager, lProxy);
+            lField.SetValue(lManager, lProxy);
         }
 
         /// <summary>
@@ -157,7 +165,20 @@ namespace Phone
                 if (lField != null)
                     return lField.GetValue(lField.IsStatic ? null : Shown) as T ?? throw new InvalidOperationException($"{Name} is not a {typeof(T).Name}");
             }
-            throw new InvalidOperationException($"{Shown.GetType().Name} has no element {Name}");
+            // An element without a name is found by its type or a button by its text, the first on
+            // the page.
+            T lFound = Descendants(Shown).FirstOrDefault(e => e.GetType().Name == Name || (e as Button)?.Text == Name) as T;
+            return lFound ?? throw new InvalidOperationException($"{Shown.GetType().Name} has no element {Name}");
+        }
+
+        static IEnumerable<Element> Descendants(Element Parent)
+        {
+            foreach (Element lChild in ((IElementController)Parent).LogicalChildren)
+            {
+                yield return lChild;
+                foreach (Element lGrandChild in Descendants(lChild))
+                    yield return lGrandChild;
+            }
         }
 
         public void Type(string Name, string Text)
@@ -254,7 +275,7 @@ namespace Phone
                 case DatePicker lDate: lParts.Add(lDate.Date?.ToString("yyyy-MM-dd")); break;
                 case Slider lSlider: lParts.Add(lSlider.Value.ToString()); break;
                 case Picker lPicker:
-                    lParts.Add($"[{string.Join(" | ", (lPicker.ItemsSource ?? (IList)lPicker.Items).Cast<object>().Select(ItemText))}]");
+                    lParts.Add($"[{string.Join(" | ", ((IEnumerable)lPicker.ItemsSource ?? lPicker.Items).Cast<object>().Select(ItemText))}]");
                     lParts.Add($"selected {lPicker.SelectedIndex}");
                     break;
                 case ItemsView<Cell> lList:

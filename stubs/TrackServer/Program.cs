@@ -33,7 +33,9 @@ if (lDataArg >= 0 && lDataArg + 1 < args.Length)
     lDataPath = args[lDataArg + 1];
 
 var lStore = new Store(JsonNode.Parse(File.ReadAllText(lDataPath)).AsObject());
-var lApp = WebApplication.CreateBuilder(args).Build();
+var lBuilder = WebApplication.CreateBuilder(args);
+lBuilder.Logging.SetMinimumLevel(LogLevel.Warning);
+var lApp = lBuilder.Build();
 
 lApp.MapGet("/icons/{name}", (string name) =>
 {
