@@ -149,6 +149,8 @@ public partial class SettingsPage : ContentPage
 
     private void cmbMapIcon_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (!mLoading)
+            SaveMapZoom();
     }
 
     private void ContentPage_Disappearing(object sender, EventArgs e)

@@ -46,6 +46,8 @@ namespace Phone
             SetService(typeof(Microsoft.Maui.ApplicationModel.Launcher), "SetDefault", lHost.Launcher);
             SetService(typeof(Microsoft.Maui.ApplicationModel.DataTransfer.Clipboard), "SetDefault", lHost.Clipboard);
             DependencyService.Register<IBle, PhoneBle>();
+            DependencyService.Register<IFontNamedSizeService, PhoneFontSizes>();
+            Network.Watch();
 
             MauiApp lMauiApp = MauiProgram.CreateMauiApp();
             if (!string.IsNullOrEmpty(ServerUrl))
@@ -81,7 +83,7 @@ namespace Phone
         {
             for (int i = 0; i < 20; i++)
             {
-                Ui.Pump(TimeSpan.FromMilliseconds(Seconds > 0 ? Seconds * 1000 : 400), TimeSpan.FromSeconds(Math.Max(Seconds, 20)));
+                Ui.Pump(TimeSpan.FromMilliseconds(Seconds > 0 ? Seconds * 1000 : 150), TimeSpan.FromSeconds(Math.Max(Seconds, 20)));
                 Seconds = 0;
                 HookDialogs();
                 Page lShown = Shown;
@@ -159,6 +161,13 @@ namespace Phone
         /// </summary>
         public T Find<T>(string Name) where T : class
         {
+            // PARENT/TEXT: a button or element of that type inside the named element.
+            if (Name.Contains('/'))
+            {
+                string[] lPath = Name.Split('/', 2);
+                return Descendants(Find<Element>(lPath[0])).FirstOrDefault(e => e.GetType().Name == lPath[1] || (e as Button)?.Text == lPath[1]) as T
+                    ?? throw new InvalidOperationException($"{lPath[0]} holds no {lPath[1]}");
+            }
             for (Type lType = Shown.GetType(); lType != null; lType = lType.BaseType)
             {
                 FieldInfo lField = lType.GetField(Name, All | BindingFlags.DeclaredOnly);

@@ -1,6 +1,8 @@
 // Part of the phone stand-in: the platform services MAUI asks the phone for (a UI thread with its
 // dispatcher, the app's folders, the position, the launcher, the clipboard and the BLE advertiser).
 using System.Collections.Concurrent;
+using System.Diagnostics;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Microsoft.Maui.Dispatching;
 using SolbeTro;
@@ -30,13 +32,18 @@ namespace Phone
         }
 
         /// <summary>
-        /// Runs posted work until none has come for Idle, or until Limit.
+        /// Runs posted work until none has come for Idle while no request is on the network, or
+        /// until Limit.
         /// </summary>
         public void Pump(TimeSpan Idle, TimeSpan Limit)
         {
             DateTime lEnd = DateTime.Now + Limit;
-            while (DateTime.Now < lEnd && mQueue.TryTake(out Action lWork, Idle))
+            DateTime lQuiet = DateTime.Now + Idle;
+            while (DateTime.Now < lEnd && (DateTime.Now < lQuiet || Network.InFlight > 0))
             {
+                if (!mQueue.TryTake(out Action lWork, TimeSpan.FromMilliseconds(10)))
+                    continue;
+                lQuiet = DateTime.Now + Idle;
                 try
                 {
                     lWork();
@@ -91,6 +98,57 @@ namespace Phone
                 mTimer?.Dispose();
                 mTimer = null;
             }
+        }
+    }
+
+    /// <summary>
+    /// Counts the app's requests on the network, so the screen is read once their answers are in.
+    /// </summary>
+    public class Network : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    {
+        static int mInFlight;
+        static IDisposable mSubscription;
+
+        public static int InFlight => mInFlight;
+
+        public static void Watch()
+        {
+            mSubscription ??= DiagnosticListener.AllListeners.Subscribe(new Network());
+        }
+
+        public void OnNext(DiagnosticListener Listener)
+        {
+            if (Listener.Name == "HttpHandlerDiagnosticListener")
+                Listener.Subscribe(this);
+        }
+
+        public void OnNext(KeyValuePair<string, object> Event)
+        {
+            if (Event.Key == "System.Net.Http.Request")
+                Interlocked.Increment(ref mInFlight);
+            else if (Event.Key == "System.Net.Http.Response")
+                Interlocked.Decrement(ref mInFlight);
+        }
+
+        public void OnCompleted() { }
+        public void OnError(Exception Error) { }
+    }
+
+    /// <summary>
+    /// The sizes the phone gives to named font sizes.
+    /// </summary>
+    public class PhoneFontSizes : IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize Size, Type TargetElementType, bool UseOldSizes)
+        {
+            return Size switch
+            {
+                NamedSize.Micro => 10,
+                NamedSize.Small => 12,
+                NamedSize.Large => 20,
+                NamedSize.Title => 24,
+                _ => 14
+            };
         }
     }
 

@@ -34,6 +34,25 @@ namespace SolbeTro.Tests
             return Phone;
         }
 
+        /// <summary>
+        /// Waits for one of the app's calls, letting the UI thread run meanwhile.
+        /// </summary>
+        protected T Await<T>(Task<T> Task)
+        {
+            while (!Task.IsCompleted)
+                Phone.Ui.Pump(TimeSpan.FromMilliseconds(5), TimeSpan.FromMilliseconds(5));
+            return Task.Result;
+        }
+
+        /// <summary>
+        /// What the server stand-in answers to a call made outside the app.
+        /// </summary>
+        protected string Ask(string Call, string Body)
+        {
+            using var lClient = new HttpClient();
+            return lClient.PostAsync(Server.Url + Call, new StringContent(Body, System.Text.Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
+        }
+
         public virtual void Dispose()
         {
             App.Api?.StopTracking();

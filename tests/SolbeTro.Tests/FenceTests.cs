@@ -1,0 +1,71 @@
+using Xunit;
+
+namespace SolbeTro.Tests
+{
+    /// <summary>
+    /// The fence editor, opened from the settings page.
+    /// </summary>
+    public class FenceTests : AppTest
+    {
+        public FenceTests()
+        {
+            LogIn();
+            Phone.Tap("imgSettings");
+            Phone.Click("btnFences");
+        }
+
+        [Fact]
+        public void PickingAFenceFillsTheForm()
+        {
+            Assert.Contains("lvwFences: CollectionView [Depot | City]", Phone.Show());
+
+            Phone.Select("lvwFences", 1);
+
+            Assert.Equal("City", Phone.Find<Entry>("txtName").Text);
+            Assert.False(Phone.Find<Switch>("chkEnter").IsToggled);
+            Assert.True(Phone.Find<Switch>("chkExit").IsToggled);
+            Assert.Contains("cmbDevices: Picker [Van 1 | Car 2]", Phone.Show());
+        }
+
+        [Fact]
+        public void AFenceWithoutANameIsNotSaved()
+        {
+            Phone.Answers.Enqueue("Marker");
+            Phone.Answers.Enqueue("At the map centre");
+            Phone.Tap("imgNew");
+            Phone.Click("Save");
+
+            Assert.Contains("Alert: Name is required! [ / Ok]", Phone.Dialogs);
+            Assert.IsType<EditFencesPage>(Phone.Shown);
+        }
+
+        [Fact]
+        public void ASavedFenceKeepsItsNewNameAndDevices()
+        {
+            Phone.Select("lvwFences", 0);
+            Phone.Type("txtName", "Depot North");
+            Phone.Click("Add Device");
+            Phone.Select("lvwAddDevice", 1);
+            Phone.Click("frmAddDevice/Add Device");
+            Phone.Click("Save");
+
+            Assert.IsType<SettingsPage>(Phone.Shown);
+            Assert.True(Await(App.Api.GetFences()));
+            Fence lFence = App.Api.Fences[0];
+            Assert.Equal("Depot North", lFence.Name);
+            Assert.Equal(new[] { 101, 102 }, lFence.Devices);
+            Assert.Equal("Circle", lFence.Shape);
+        }
+
+        [Fact]
+        public void CancelKeepsTheFenceUnchanged()
+        {
+            Phone.Select("lvwFences", 0);
+            Phone.Type("txtName", "Renamed");
+            Phone.Click("Cancel");
+
+            Assert.True(Await(App.Api.GetFences()));
+            Assert.Equal("Depot", App.Api.Fences[0].Name);
+        }
+    }
+}
