@@ -75,9 +75,9 @@ namespace SolbeTro.Utils
 		}
 		public static Pin? Parse(string str)
 		{
-			// Requires exactly four parts after splitting on ':'. Any other count ends at the
-			// exception below.
-			if (Convert.FromBase64String(str).Decode().Split(':') is string[] { Length: 4 } data)
+			// Requires exactly the four fields and the empty part after the closing ':' that
+			// EncodeMarker writes. Any other count ends at the exception below.
+			if (Convert.FromBase64String(str).Decode().Split(':') is string[] { Length: 5 } data)
 			{
 				var position = (Array.ConvertAll(data[0].Split(','), s => double.Parse(s, CultureInfo.InvariantCulture)))!;
 				return new Pin
@@ -103,7 +103,7 @@ namespace SolbeTro.Utils
 		/// </summary>
 		public static Pin? ParseMarker(string strmarker)
 		{
-			if (Convert.FromBase64String(strmarker).Decode().Split(':') is string[] { Length: 4 } data)
+			if (Convert.FromBase64String(strmarker).Decode().Split(':') is string[] { Length: 5 } data)
 			{
 				var position = (Array.ConvertAll(data[0].Split(','), s => double.Parse(s, CultureInfo.InvariantCulture)))!;
 				return new Pin

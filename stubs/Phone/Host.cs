@@ -45,6 +45,7 @@ namespace Phone
             SetService(typeof(Microsoft.Maui.Devices.Sensors.Geolocation), "SetDefault", lHost.Geolocation);
             SetService(typeof(Microsoft.Maui.ApplicationModel.Launcher), "SetDefault", lHost.Launcher);
             SetService(typeof(Microsoft.Maui.ApplicationModel.DataTransfer.Clipboard), "SetDefault", lHost.Clipboard);
+            SetService(typeof(DeviceInfo), "SetCurrent", new PhoneDeviceInfo());
             DependencyService.Register<IBle, PhoneBle>();
             DependencyService.Register<IFontNamedSizeService, PhoneFontSizes>();
             Network.Watch();

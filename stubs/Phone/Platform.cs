@@ -240,6 +240,21 @@ namespace Phone
     }
 
     /// <summary>
+    /// What the phone says of itself: a stand-in, not one of MAUI's platforms.
+    /// </summary>
+    public class PhoneDeviceInfo : IDeviceInfo
+    {
+        public string Model => "Phone stand-in";
+        public string Manufacturer => "SolbeTro";
+        public string Name => "phone";
+        public string VersionString => "1.0";
+        public Version Version => new Version(1, 0);
+        public DevicePlatform Platform => DevicePlatform.Create("Phone stand-in");
+        public DeviceIdiom Idiom => DeviceIdiom.Phone;
+        public DeviceType DeviceType => DeviceType.Virtual;
+    }
+
+    /// <summary>
     /// The phone's BLE radio: prints what it is asked to advertise.
     /// </summary>
     public class PhoneBle : IBle

@@ -11,14 +11,15 @@ namespace SolbeTro.Tests
         protected string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "solbetro-phone-" + Guid.NewGuid().ToString("N"));
         protected Host Phone { get; private set; }
 
-        protected AppTest(Action<System.Text.Json.Nodes.JsonObject> Change = null)
+        protected AppTest(Action<System.Text.Json.Nodes.JsonObject> Change = null, bool WithServer = true)
         {
-            Server = new Server(Change);
+            if (WithServer)
+                Server = new Server(Change);
         }
 
         protected Host Start()
         {
-            Phone = Host.Start(DataFolder, Server.Url, 51.5, -0.12);
+            Phone = Host.Start(DataFolder, Server?.Url, 51.5, -0.12);
             return Phone;
         }
 
@@ -56,7 +57,7 @@ namespace SolbeTro.Tests
         public virtual void Dispose()
         {
             App.Api?.StopTracking();
-            Server.Dispose();
+            Server?.Dispose();
             if (Directory.Exists(DataFolder))
                 Directory.Delete(DataFolder, true);
         }
