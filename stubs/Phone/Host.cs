@@ -172,7 +172,7 @@ namespace Phone
             for (Type lType = Shown.GetType(); lType != null; lType = lType.BaseType)
             {
                 FieldInfo lField = lType.GetField(Name, All | BindingFlags.DeclaredOnly);
-                if (lField != null)
+                if (lField != null && typeof(Element).IsAssignableFrom(lField.FieldType))
                     return lField.GetValue(lField.IsStatic ? null : Shown) as T ?? throw new InvalidOperationException($"{Name} is not a {typeof(T).Name}");
             }
             // An element without a name is found by its type or a button by its text, the first on

@@ -32,14 +32,14 @@ namespace Phone
         }
 
         /// <summary>
-        /// Runs posted work until none has come for Idle while no request is on the network, or
-        /// until Limit.
+        /// Runs posted work until none has come for Idle while the network is quiet, or until
+        /// Limit.
         /// </summary>
         public void Pump(TimeSpan Idle, TimeSpan Limit)
         {
             DateTime lEnd = DateTime.Now + Limit;
             DateTime lQuiet = DateTime.Now + Idle;
-            while (DateTime.Now < lEnd && (DateTime.Now < lQuiet || Network.InFlight > 0))
+            while (DateTime.Now < lEnd && (DateTime.Now < lQuiet || Network.Busy))
             {
                 if (!mQueue.TryTake(out Action lWork, TimeSpan.FromMilliseconds(10)))
                     continue;
@@ -109,7 +109,15 @@ namespace Phone
         static int mInFlight;
         static IDisposable mSubscription;
 
+        static long mLastAnswer;
+
         public static int InFlight => mInFlight;
+
+        /// <summary>
+        /// A request is on the network, or an answer came in the last half second and its body may
+        /// still be on its way to the app.
+        /// </summary>
+        public static bool Busy => mInFlight > 0 || Environment.TickCount64 - Interlocked.Read(ref mLastAnswer) < 500;
 
         public static void Watch()
         {
@@ -127,7 +135,10 @@ namespace Phone
             if (Event.Key == "System.Net.Http.Request")
                 Interlocked.Increment(ref mInFlight);
             else if (Event.Key == "System.Net.Http.Response")
+            {
+                Interlocked.Exchange(ref mLastAnswer, Environment.TickCount64);
                 Interlocked.Decrement(ref mInFlight);
+            }
         }
 
         public void OnCompleted() { }

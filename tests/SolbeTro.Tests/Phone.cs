@@ -15,6 +15,15 @@ namespace SolbeTro.Tests
         {
             if (WithServer)
                 Server = new Server(Change);
+            CommunityToolkit.Maui.Shown.Texts.Clear();
+        }
+
+        /// <summary>
+        /// The toasts and snackbars shown so far in this test.
+        /// </summary>
+        protected List<string> Toasts
+        {
+            get { return CommunityToolkit.Maui.Shown.Texts; }
         }
 
         protected Host Start()
