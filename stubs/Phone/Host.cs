@@ -98,6 +98,17 @@ namespace Phone
             }
         }
 
+        /// <summary>
+        /// Lets the app run until Done holds, or Seconds have passed.
+        /// </summary>
+        public bool WaitUntil(Func<bool> Done, double Seconds = 30)
+        {
+            DateTime lEnd = DateTime.Now.AddSeconds(Seconds);
+            while (!Done() && DateTime.Now < lEnd)
+                Settle(0.1);
+            return Done();
+        }
+
         public void Sleep()
         {
             App.LogAppStatus("Paused");

@@ -12,6 +12,7 @@ namespace SolbeTro.Tests
             LogIn();
             Phone.Tap("imgSettings");
             Phone.Click("btnFences");
+            Phone.WaitUntil(() => Phone.Shown is EditFencesPage);
         }
 
         [Fact]

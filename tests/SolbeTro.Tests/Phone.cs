@@ -41,6 +41,7 @@ namespace SolbeTro.Tests
             Phone.Type("txtUsername", Username);
             Phone.Type("txtPassword", Password);
             Phone.Click("loginbtn");
+            Phone.WaitUntil(() => Phone.Shown is MapPage || Phone.Find<Label>("lblError").IsVisible);
             return Phone;
         }
 
