@@ -57,31 +57,35 @@ public partial class MapPage : ContentPage
         AddTap(imgHistory, (s, e) => OpenPage(new HistoryPage()));
         AddTap(imgCommands, (s, e) => OpenPage(new CommandsPage()));
         AddTap(imgMessages, (s, e) => OpenPage(new AlertHistoryPage()));
-        AddTap(imgMapType, (s, e) => App.Api.Cache.Satellite = !App.Api.Cache.Satellite);
-        AddTap(imgTraffic, (s, e) => App.Api.Cache.Traffic = !App.Api.Cache.Traffic);
-        AddTap(imgFence, (s, e) => App.Api.Cache.Fences = !App.Api.Cache.Fences);
-        AddTap(imgRoute, (s, e) => App.Api.Cache.Route = !App.Api.Cache.Route);
-        AddTap(imgFollow, (s, e) => App.Api.Cache.Follow = App.Api.Cache.Follow == FollowEnum.FollowOff ? FollowEnum.FollowOn : FollowEnum.FollowOff);
+        AddTool(imgMapType, () => App.Api.Cache.Satellite = !App.Api.Cache.Satellite);
+        AddTool(imgTraffic, () => App.Api.Cache.Traffic = !App.Api.Cache.Traffic);
+        AddTool(imgFence, () => App.Api.Cache.Fences = !App.Api.Cache.Fences);
+        AddTool(imgRoute, () => App.Api.Cache.Route = !App.Api.Cache.Route);
+        AddTool(imgFollow, () => App.Api.Cache.Follow = App.Api.Cache.Follow == FollowEnum.FollowOff ? FollowEnum.FollowOn : FollowEnum.FollowOff);
 
         App.Api.DevicesRefreshed += Api_DevicesRefreshed;
         ShowTools();
     }
 
-    /// <summary>
-    /// Taps on a map tool toggle its state in the cache; the cache is then saved and the tools
-    /// shown again.
-    /// </summary>
-    void AddTap(View Control, EventHandler<TappedEventArgs> Tapped)
+    static void AddTap(View Control, EventHandler<TappedEventArgs> Tapped)
     {
         TapGestureRecognizer lTap = new TapGestureRecognizer();
         lTap.Tapped += Tapped;
-        if (Control is Image)
-            lTap.Tapped += async (s, e) =>
-            {
-                ShowTools();
-                await App.Api.Storage.SaveToStorage();
-            };
         Control.GestureRecognizers.Add(lTap);
+    }
+
+    /// <summary>
+    /// A tap on a map tool toggles its state in the cache; the tools are shown again and the cache
+    /// saved.
+    /// </summary>
+    void AddTool(Image Tool, Action Toggle)
+    {
+        AddTap(Tool, async (s, e) =>
+        {
+            Toggle();
+            ShowTools();
+            await App.Api.Storage.SaveToStorage();
+        });
     }
 
     void ShowTools()
