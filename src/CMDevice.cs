@@ -1102,7 +1102,7 @@ namespace SolbeTro
         /// <summary>
         /// Loads the map icon bytes into mMapImage. It looks up the list icon's base name in the
         /// embedded deviceicons folder, and on a miss fetches from the server using the map base
-        /// name and the list base name. IconChanged is raised afterwards whether or not any image
+        /// name and the map icon's location. IconChanged is raised afterwards whether or not any image
         /// was found.
         /// </summary>
         async Task UpdateIconLocationMapBase()
@@ -1110,7 +1110,7 @@ namespace SolbeTro
             mMapImage = await ImageSourceToByteArrayAsync("deviceicons", IconLocationListBase);
             if(mMapImage == null)
             {
-                await LoadMapImageFromUrl(IconLocationMapBase, IconLocationListBase);
+                await LoadMapImageFromUrl(IconLocationMapBase, IconLocationMap);
             }
             if (IconChanged != null) { IconChanged(this); };
         }

@@ -39,9 +39,6 @@ namespace SolbeTro
         /// <param name="Settings"></param>
         private void LoadPage(List<BaseModel> Settings)
         {
-            TapGestureRecognizer _BackPressed = new TapGestureRecognizer();
-            _BackPressed.Tapped += Back_Tapped;
-            imgBack.GestureRecognizers.Add(_BackPressed);
             lvwSettings.ItemsSource = Settings;
 
             // Any mode other than UnitType or DateFormat is treated as the language list.

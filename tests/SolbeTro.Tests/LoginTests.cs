@@ -4,6 +4,17 @@ namespace SolbeTro.Tests
 {
     public class LoginTests : AppTest
     {
+        const string BusMap = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC";
+
+        public LoginTests() : base(Data =>
+        {
+            Data["Accounts"][0]["Devices"][0]["IconLocationMapBase"] = "busmap.png";
+            Data["Accounts"][0]["Devices"][0]["IconLocationMap"] = "icons/busmap.png";
+            Data["Icons"]["busmap.png"] = BusMap;
+        })
+        {
+        }
+
         [Fact]
         public void LoginShowsTheAccountsDevices()
         {
@@ -21,8 +32,8 @@ namespace SolbeTro.Tests
             CMDevice lVan = App.Api.Devices.First();
             Assert.NotNull(lVan.ListImageSource);
             Assert.NotNull(lVan.StatusImageSource);
-            Assert.NotEmpty(lVan.MapImage);
-            Assert.Equal(new[] { "car.png", "trail.png" }, App.Api.Storage.IconCache.Select(x => x.DeviceIcon));
+            Assert.Equal(Convert.FromBase64String(BusMap), lVan.MapImage);
+            Assert.Equal(new[] { "busmap.png", "car.png", "trail.png" }, App.Api.Storage.IconCache.Select(x => x.DeviceIcon).Order());
         }
 
         [Fact]

@@ -36,13 +36,15 @@ namespace SolbeTro.Tests
             Phone.Tap("SpeedGrid");
             Assert.Equal("kph", Phone.Find<ListView>("lvwSettings").SelectedItem.ToString());
             Phone.Select("lvwSettings", 0);
-            Phone.Back();
+            Phone.Tap("imgBack");
+            Assert.IsType<AccountSettings>(Phone.Shown);
             Phone.Tap("DateGrid");
             Phone.Select("lvwSettings", 1);
-            Phone.Back();
+            Phone.Tap("imgBack");
             Phone.Click("btnSave");
 
             Assert.Equal("Account settings saved", Toasts.Last());
+            Assert.Contains("\"DistanceUnits\":0,\"DateFormat\":1", Ask("Login", "{\"Username\":\"demo\",\"Password\":\"demo1234\"}"));
             Assert.Equal("mph", App.Api.DistanceUnits);
             Assert.Equal("MM/dd/yyyy HH:mm:ss", App.Api.DateTimeFormat);
             Await(App.Api.RefreshDevices());
