@@ -1,9 +1,10 @@
 // Part of the phone stand-in: the host's part of starting the app, its life cycle, its dialogs,
-// and what a person does on the screen (type, click, tap, pick, toggle, go back).
+// and what a person does on the screen (type, click, tap, pick, toggle, follow a link, go back).
 using System.Collections;
 using System.Reflection;
 using Microsoft.Maui.Controls.Internals;
 using SolbeTro;
+using WebView = Microsoft.Maui.Controls.WebView;
 
 namespace Phone
 {
@@ -13,6 +14,7 @@ namespace Phone
 
         Page mShown;
         Action<string> mPending;
+        IMauiContext mContext;
 
         public UiThread Ui { get; private set; }
         public App App { get; private set; }
@@ -51,6 +53,7 @@ namespace Phone
             Network.Watch();
 
             MauiApp lMauiApp = MauiProgram.CreateMauiApp();
+            lHost.mContext = new MauiContext(lMauiApp.Services);
             if (!string.IsNullOrEmpty(ServerUrl))
                 WebHelpers.DefaultUrl = ServerUrl;
             App.LogAppStatus("Activated");
@@ -94,6 +97,12 @@ namespace Phone
                 mShown = lShown;
                 typeof(VisualElement).GetProperty("IsPlatformEnabled", All)?.SetValue(lShown, true);
                 Console.WriteLine($"[screen] {lShown.GetType().Name}");
+                foreach (WebView lWebView in Descendants(lShown).OfType<WebView>().Where(v => v.Handler == null))
+                {
+                    Browser lBrowser = new Browser();
+                    lBrowser.SetMauiContext(mContext);
+                    lWebView.Handler = lBrowser;
+                }
                 lShown.SendAppearing();
             }
         }
@@ -174,22 +183,32 @@ namespace Phone
         public T Find<T>(string Name) where T : class
         {
             // PARENT/TEXT: a button or element of that type inside the named element.
+            Element lParent = Shown;
+            string lWhere = $"{Shown.GetType().Name} has no element";
             if (Name.Contains('/'))
             {
                 string[] lPath = Name.Split('/', 2);
-                return Descendants(Find<Element>(lPath[0])).FirstOrDefault(e => e.GetType().Name == lPath[1] || (e as Button)?.Text == lPath[1]) as T
-                    ?? throw new InvalidOperationException($"{lPath[0]} holds no {lPath[1]}");
+                lParent = Find<Element>(lPath[0]);
+                lWhere = $"{lPath[0]} holds no";
+                Name = lPath[1];
             }
-            for (Type lType = Shown.GetType(); lType != null; lType = lType.BaseType)
+            for (Type lType = Shown.GetType(); lType != null && lParent == Shown; lType = lType.BaseType)
             {
                 FieldInfo lField = lType.GetField(Name, All | BindingFlags.DeclaredOnly);
                 if (lField != null && typeof(Element).IsAssignableFrom(lField.FieldType))
                     return lField.GetValue(lField.IsStatic ? null : Shown) as T ?? throw new InvalidOperationException($"{Name} is not a {typeof(T).Name}");
             }
-            // An element without a name is found by its type or a button by its text, the first on
-            // the page.
-            T lFound = Descendants(Shown).FirstOrDefault(e => e.GetType().Name == Name || (e as Button)?.Text == Name) as T;
-            return lFound ?? throw new InvalidOperationException($"{Shown.GetType().Name} has no element {Name}");
+            // An element without a name is found by its type or a button by its text, the first, or
+            // with #N the Nth.
+            int lNth = 1;
+            int lHash = Name.LastIndexOf('#');
+            if (lHash > 0 && int.TryParse(Name.Substring(lHash + 1), out int lNumber))
+            {
+                lNth = lNumber;
+                Name = Name.Substring(0, lHash);
+            }
+            T lFound = Descendants(lParent).Where(e => e.GetType().Name == Name || (e as Button)?.Text == Name).ElementAtOrDefault(lNth - 1) as T;
+            return lFound ?? throw new InvalidOperationException($"{lWhere} {Name}" + (lNth > 1 ? $"#{lNth}" : ""));
         }
 
         static IEnumerable<Element> Descendants(Element Parent)
@@ -250,6 +269,15 @@ namespace Phone
             Settle();
         }
 
+        /// <summary>
+        /// Follows a link in the named WebView, as a tap on it in the page does.
+        /// </summary>
+        public void Link(string Name, string Url)
+        {
+            ((Browser)Find<WebView>(Name).Handler).LoadUrl(Url);
+            Settle();
+        }
+
         public void PickDate(string Name, DateTime Date)
         {
             Find<DatePicker>(Name).Date = Date;
@@ -295,6 +323,12 @@ namespace Phone
                 case CheckBox lCheck: lParts.Add(lCheck.IsChecked ? "checked" : "unchecked"); break;
                 case DatePicker lDate: lParts.Add(lDate.Date?.ToString("yyyy-MM-dd")); break;
                 case Slider lSlider: lParts.Add(lSlider.Value.ToString()); break;
+                case WebView lWebView: lParts.Add((lWebView.Handler as Browser)?.Address); break;
+                case Microsoft.Maui.Controls.Maps.Map lMap:
+                    IEnumerable<Microsoft.Maui.Controls.Maps.Pin> lPins = lMap.Pins.Concat((lMap as CMMap)?.CustomPins ?? new List<CMMarker>());
+                    lParts.Add($"pins [{string.Join(" | ", lPins.Select(p => string.Create(System.Globalization.CultureInfo.InvariantCulture, $"{p.Label} {p.Location?.Latitude:0.#####},{p.Location?.Longitude:0.#####}")))}]");
+                    lParts.Add($"elements [{string.Join(" | ", lMap.MapElements.Select(e => e is Microsoft.Maui.Controls.Maps.Polyline l ? $"Polyline {l.Geopath.Count} points" : $"{e.GetType().Name} 1 point"))}]");
+                    break;
                 case Picker lPicker:
                     lParts.Add($"[{string.Join(" | ", ((IEnumerable)lPicker.ItemsSource ?? lPicker.Items).Cast<object>().Select(ItemText))}]");
                     lParts.Add($"selected {lPicker.SelectedIndex}");

@@ -41,6 +41,27 @@ namespace SolbeTro.Tests
         }
 
         [Fact]
+        public void APostcodePlacesANewPolygonWithFourCornersRoundIt()
+        {
+            foreach (string lAnswer in new[] { "Polygon", "Search for a postcode", "XX1 1XX" })
+                Phone.Answers.Enqueue(lAnswer);
+            Phone.Tap("imgNew");
+            Assert.Equal(": No location data found [ / OK]", Phone.Dialogs.Last());
+
+            foreach (string lAnswer in new[] { "Polygon", "Search for a postcode", "SW1A 1AA" })
+                Phone.Answers.Enqueue(lAnswer);
+            Phone.Tap("imgNew");
+            Phone.Type("txtName", "Palace");
+            Phone.Click("Save");
+
+            Assert.True(Await(App.Api.GetFences()));
+            Assert.Equal(new[] { "Depot", "City", "Palace" }, App.Api.Fences.Select(x => x.Name));
+            Assert.Equal("Polygon", App.Api.Fences[2].Shape);
+            Assert.Equal(new[] { (51.49851, -0.14656), (51.50351, -0.14656), (51.50351, -0.13656), (51.49851, -0.13656) },
+                App.Api.Fences[2].Path.Select(x => (Math.Round(x.Latitude, 5), Math.Round(x.Longitude, 5))));
+        }
+
+        [Fact]
         public void ASavedFenceKeepsItsNewNameAndDevices()
         {
             Phone.Select("lvwFences", 0);

@@ -84,12 +84,12 @@ namespace SolbeTro.Tests
 
             Phone.Tap("lblForgotPassword");
             Assert.IsType<WebView>(Phone.Shown);
-            Microsoft.Maui.Controls.WebView lView = Phone.Find<Microsoft.Maui.Controls.WebView>("webview");
-            WebNavigatingEventArgs lArgs = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "intent://reset.example/go#Intent;scheme=https;end");
-            ((IWebViewController)lView).SendNavigating(lArgs);
-            Phone.Settle();
+            Assert.Contains("webview: WebView https://reset.example/" + Environment.NewLine, Phone.Show());
+            Phone.Link("webview", "intent://reset.example/go#Intent;scheme=https;end");
+            Assert.Contains("webview: WebView https://reset.example/" + Environment.NewLine, Phone.Show());
+            Phone.Link("webview", "https://reset.example/sent");
+            Assert.Contains("webview: WebView https://reset.example/sent" + Environment.NewLine, Phone.Show());
 
-            Assert.True(lArgs.Cancel);
             Assert.Equal("https://reset.example/go", Phone.Launcher.Opened.Single().ToString());
         }
 
