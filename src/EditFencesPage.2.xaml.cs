@@ -615,9 +615,9 @@ public partial class EditFencesPage : ContentPage
           fence.AlertEnter = (bool)chkEnter.IsToggled ? 1 : 0;
           fence.AlertExit = (bool)chkExit.IsToggled ? 1 : 0;
           fence.Path = _has_fence ? shape!.Path : ((mEditFence ?? mNewFence)?.Path ?? new List<Location>());
-          // With a drawn shape, the switch chooses "Circle" over "Polygon".
+          // A drawn marker stays a "Marker"; for another drawn shape, the switch chooses "Circle" over "Polygon".
           fence.Shape = (FenceShape == null || _has_fence == false) ? ((mEditFence ?? mNewFence)?.Shape ?? "") :
-          (chkCircle.IsToggled ? "Circle" : "Polygon");
+          shape!.Shape == "Marker" ? "Marker" : (chkCircle.IsToggled ? "Circle" : "Polygon");
           fence.Radius = _has_fence ? shape!.Radius : ((mEditFence ?? mNewFence)?.Radius ?? 0);
           fence.RadiusMetres = _has_fence ? shape!.RadiusMetres : ((mEditFence ?? mNewFence)?.RadiusMetres ?? 0);
           fence.Devices = _applicableDevices.Select(d => d.dbID).ToList();

@@ -38,6 +38,13 @@ namespace SolbeTro.Tests
 
             Assert.Contains("Alert: Name is required! [ / Ok]", Phone.Dialogs);
             Assert.IsType<EditFencesPage>(Phone.Shown);
+
+            Phone.Type("txtName", "Pump");
+            Phone.Click("Save");
+
+            Assert.True(Await(App.Api.GetFences()));
+            Assert.Equal("Marker", App.Api.Fences.Last().Shape);
+            Assert.Equal(new[] { (0.0, 0.0) }, App.Api.Fences.Last().Path.Select(x => (x.Latitude, x.Longitude)));
         }
 
         [Fact]
