@@ -4,8 +4,8 @@ namespace SolbeTro
     {
         /// <summary>
         /// Runs synchronously despite async, since nothing is awaited. Each call replaces the whole
-        /// TSStorage.json under AppDataDirectory/Storage. Any exception is swallowed, so callers
-        /// get no signal when nothing was written.
+        /// TSStorage.json under AppDataDirectory/Storage. A failed write is reported through
+        /// Api.ErrorHandler.
         /// </summary>
         public static async void SaveStorage(string value)
         {
@@ -18,8 +18,9 @@ namespace SolbeTro
                     Directory.CreateDirectory(storageFolder);
                 File.WriteAllText(Path.Combine(storageFolder, "TSStorage.json"), value);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Api?.ErrorHandler(ex.ToString(), LogItemTypeEnum.General);
             }
         }
 

@@ -251,8 +251,9 @@ namespace SolbeTro
                 Directory.CreateDirectory(storageFolder);
                 File.WriteAllText(Path.Combine(storageFolder, "UserInfo.json"), value);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Api?.ErrorHandler(ex.ToString(), LogItemTypeEnum.General);
             }
         }
 
@@ -269,8 +270,8 @@ namespace SolbeTro
 
                 var filePath = Path.Combine(documentsDirectory, name + ".json");
 
-                // A missing file returns an empty string, distinct from the null returned by Load
-                // on failure.
+                // A missing file returns an empty string, distinct from the null returned on
+                // failure.
                 if (File.Exists(filePath))
                 {
                     json = File.ReadAllText(filePath);
@@ -280,6 +281,7 @@ namespace SolbeTro
             catch (Exception ex)
             {
                 ex.ToString();
+                json = null;
             }
 
             return json;

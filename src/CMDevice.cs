@@ -366,9 +366,7 @@ namespace SolbeTro
         }
 
         /// <summary>
-        /// The BatteryLevelIconText and BatteryLevelIconColor setters first store "" when given
-        /// null, then compare against null. The stored value ends up null again, with a
-        /// notification.
+        /// The BatteryLevelIconText and BatteryLevelIconColor setters store "" when given null.
         /// </summary>
         private string mBatteryLevelIconText { get; set; }
         public string BatteryLevelIconText
@@ -381,7 +379,7 @@ namespace SolbeTro
             {
                 if (value == null)
                 {
-                    mBatteryLevelIconText = "";
+                    value = "";
                 }
                 
                 if (mBatteryLevelIconText != value)
@@ -404,7 +402,7 @@ namespace SolbeTro
             {
                 if (value == null)
                 {
-                    mBatteryLevelIconColor = "";
+                    value = "";
                 }
                 
                 if (mBatteryLevelIconColor != value)
@@ -451,6 +449,8 @@ namespace SolbeTro
                 {
                     mBatteryLevelText = value;                    
                     OnPropertyChanged("BatteryLevelText");
+                    OnPropertyChanged("BatteryIcon");
+                    OnPropertyChanged("ShowBatteryIcon");
                 }
 
             }
@@ -714,7 +714,7 @@ namespace SolbeTro
 
         public bool mIntervalStringVisible { get; set; } = false;
         /// <summary>
-        /// On change this raises AuxDataVisible rather than its own name.
+        /// Raises its own name on change.
         /// </summary>
         public bool IntervalStringVisible
         {
@@ -724,7 +724,7 @@ namespace SolbeTro
                 if (mIntervalStringVisible != value)
                 {
                     mIntervalStringVisible = value;                    
-                    OnPropertyChanged("AuxDataVisible");
+                    OnPropertyChanged("IntervalStringVisible");
                 }
             }
         }
@@ -987,9 +987,7 @@ namespace SolbeTro
         public string mAuxData { get; set; }
         /// <summary>
         /// Values starting with "LIGHTS" are split on ';' and the second field becomes
-        /// AuxDataString. A "LIGHTS" value with no ';' throws IndexOutOfRangeException. The hiding
-        /// branch writes the backing field, so no AuxDataVisible notification or PositionChanged is
-        /// raised from it.
+        /// AuxDataString, which is empty when there is no ';'. Any other value hides the aux data.
         /// </summary>
         public string AuxData
         {
@@ -1006,11 +1004,11 @@ namespace SolbeTro
                     if (!string.IsNullOrEmpty(mAuxData) && mAuxData.StartsWith("LIGHTS"))
                     {
                         string[] x = mAuxData.Split(';');
-                        mAuxDataString = x[1];
+                        AuxDataString = x.Length > 1 ? x[1] : "";
                         AuxDataVisible = true;
                     } else
                     {
-                        mAuxDataVisible = false;
+                        AuxDataVisible = false;
                     }
                     
                     if (PositionChanged != null) { PositionChanged(this); };                    

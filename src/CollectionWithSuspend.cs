@@ -80,12 +80,17 @@ namespace SolbeTro
             // the outermost level.
             bool wasAlreadySuspended = !Suspend();
 
-            foreach (
-                T item in range)
-                Add(item);
-
-            if (!wasAlreadySuspended)
-                Resume();
+            try
+            {
+                foreach (
+                    T item in range)
+                    Add(item);
+            }
+            finally
+            {
+                if (!wasAlreadySuspended)
+                    Resume();
+            }
         }
 
         public void RemoveRange(IEnumerable<T> range)
@@ -93,12 +98,17 @@ namespace SolbeTro
             bool wasAlreadySuspended = !Suspend();
 
             // Items not found are skipped by Remove and do not mark the collection as changed.
-            foreach (
-                T item in range)
-                Remove(item);
-
-            if (!wasAlreadySuspended)
-                Resume();
+            try
+            {
+                foreach (
+                    T item in range)
+                    Remove(item);
+            }
+            finally
+            {
+                if (!wasAlreadySuspended)
+                    Resume();
+            }
         }
     }
 }

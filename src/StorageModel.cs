@@ -190,7 +190,7 @@ namespace SolbeTro
             }
             catch (Exception ex)
             {
-
+                App.Api.ErrorHandler(ex.ToString(), LogItemTypeEnum.General);
             }
         }
 
@@ -226,6 +226,7 @@ namespace SolbeTro
             catch (Exception ex)
             {
                 var lData1 = ex.ToString();
+                App.Api.ErrorHandler(lData1, LogItemTypeEnum.General);
             }
 
             if (lCacheVal == null)

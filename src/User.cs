@@ -628,7 +628,7 @@ namespace SolbeTro
         public void SetDetails(string emailAddress, string password, bool rememberPassword, AccountObj account, DeviceResponse result)
         {
             EmailAddress = emailAddress;
-            Password = password;
+            Password = rememberPassword ? password : "";
             Account = account;
             RememberPassword = rememberPassword;
             DeviceResponse = result;
@@ -682,10 +682,13 @@ namespace SolbeTro
                     }
                 }
 
-                Account.SessionID = result.SessionID;
+                if (Account != null)
+                    Account.SessionID = result.SessionID;
 
                 if (changed)
                 {
+                    if (DeviceResponse != null)
+                        DeviceResponse.Devices = Devices.Where(d => d.DevicePOCO != null).Select(d => d.DevicePOCO).ToList();
                     Save();
                 }
             }

@@ -105,7 +105,7 @@ namespace SolbeTro.Tests
             AccountObj lAccount = new AccountObj() { SessionID = "s1", SearchText = "Find" };
             DeviceResponse lResponse = new DeviceResponse() { SessionID = "s2", Devices = new List<CMDevice>() { new CMDevice() { dbID = 7, Name = "Van" } } };
 
-            lUser.SetDetails("a@example.com", "pw", true, lAccount, lResponse);
+            lUser.SetDetails("a@example.com", "secret-pw", false, lAccount, lResponse);
             Assert.Equal(2, lUser.Devices.Count);
             lUser.UpdateDevices(new DeviceResponse() { SessionID = "s3", Devices = new List<CMDevice>() { new CMDevice() { dbID = 8, Name = "Car" } } });
             Assert.Equal("s3", lUser.Account.SessionID);
@@ -119,7 +119,11 @@ namespace SolbeTro.Tests
             Assert.NotSame(lUser, lLoaded);
             Assert.True(lLoaded.IsLoggedIn);
             Assert.Equal("Find", User.SearchText);
-            Assert.Equal(new[] { "Van" }, lLoaded.Devices.Skip(1).Select(d => d.DevicePOCO.Name));
+            Assert.Equal(new[] { "Car", "Van" }, lLoaded.Devices.Skip(1).Select(d => d.DevicePOCO.Name));
+            Assert.DoesNotContain("secret-pw", File.ReadAllText(Path.Combine(DataFolder, "data", "Storage", "UserInfo.json")));
+            lLoaded.Clear(false);
+            lLoaded.UpdateDevices(new DeviceResponse() { SessionID = "s4", Devices = new List<CMDevice>() { new CMDevice() { dbID = 9, Name = "Bus" } } });
+            Assert.Single(lLoaded.Devices);
             Assert.False(File.Exists(Path.Combine(DataFolder, "data", "Storage", "TSStorage.json")));
         }
 
@@ -160,6 +164,15 @@ namespace SolbeTro.Tests
             lDevice.AuxData = "LIGHTS;On";
             Assert.True(lDevice.AuxDataVisible);
             Assert.Equal("On", lDevice.AuxDataString);
+            List<string> lRaised = new List<string>();
+            lDevice.PropertyChanged += (s, e) => lRaised.Add(e.PropertyName);
+            lDevice.AuxData = "LIGHTS";
+            Assert.Equal("", lDevice.AuxDataString);
+            lDevice.AuxData = "Door";
+            Assert.False(lDevice.AuxDataVisible);
+            lDevice.IntervalString = "5 min";
+            lDevice.BatteryLevelText = "3.7v";
+            Assert.Equal(new[] { "AuxDataString", "AuxData", "AuxDataVisible", "AuxData", "IntervalStringVisible", "IntervalString", "BatteryLevelText", "BatteryIcon", "ShowBatteryIcon" }, lRaised);
 
             CMMarker lMarker = new CMMarker() { PositionType = PositionTypes.GSM };
             Assert.Equal(new byte[] { 0x77, 0xF0, 0x91, 0x75 }, lMarker.AccuracyColors);
