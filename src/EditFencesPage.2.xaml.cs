@@ -541,11 +541,11 @@ public partial class EditFencesPage : ContentPage
      private void AddDevice_Clicked(object? sender, EventArgs e)
      {
           // Get the database for the selected device.
-          CMDevice? device = _allDevices.Where(d => d.Name == lvwAddDevice.SelectedItem.ToString()).FirstOrDefault();
-          // FirstOrDefault yields null when no device has the selected name, and that null would
-          // be added to the list. A selection is required, because SelectedItem is null when
-          // nothing is selected.
-          _applicableDevices.Add(device!);
+          CMDevice? device = _allDevices.Where(d => d.Name == lvwAddDevice.SelectedItem?.ToString()).FirstOrDefault();
+          // FirstOrDefault yields null when nothing is selected or no device has the selected
+          // name, and then nothing is added.
+          if (device != null)
+               _applicableDevices.Add(device);
 
           // Update the displayed list of applicable device names.
           cmbDevices.ItemsSource = _applicableDevices.Select(d => d.Name).ToList();
@@ -563,9 +563,9 @@ public partial class EditFencesPage : ContentPage
      private void RemoveDevice_Clicked(object? sender, EventArgs e)
      {
           // Find the device in the list whose name matches the picker selected device name and remove it from that list.
-          CMDevice? device = _applicableDevices.Where(d => d.Name == cmbDevices.SelectedItem.ToString()).FirstOrDefault();
+          CMDevice? device = _applicableDevices.Where(d => d.Name == cmbDevices.SelectedItem?.ToString()).FirstOrDefault();
           // The device is matched by name, so if two devices share a name, only the first one is
-          // removed. A picker selection is required before this runs.
+          // removed. With no picker selection nothing is removed.
           _applicableDevices.Remove(device!);
 
           // Update the displayed list of applicable device names.

@@ -164,7 +164,7 @@ public partial class EditFencesPage : ContentPage
             if (!string.IsNullOrEmpty(lGet) && lGet.Contains(","))
             {
                 string[] lParts = lGet.Split(",");
-                lPoint = new Location() { Latitude = Convert.ToDouble(lParts[0]), Longitude = Convert.ToDouble(lParts[1]) };
+                lPoint = new Location() { Latitude = Convert.ToDouble(lParts[0], System.Globalization.CultureInfo.InvariantCulture), Longitude = Convert.ToDouble(lParts[1], System.Globalization.CultureInfo.InvariantCulture) };
             }
         }
         catch (Exception)
@@ -180,9 +180,9 @@ public partial class EditFencesPage : ContentPage
         {
             if (mPageReady)
             {
-                // The doubles are interpolated with the current culture. A comma decimal separator
-                // would change the script's argument count.
-                await webMap.EvaluateJavaScriptAsync($"SelectFence({ID}, {Latitude}, {Longitude})");
+                // The doubles are written with the invariant culture, so a comma decimal separator
+                // cannot change the script's argument count.
+                await webMap.EvaluateJavaScriptAsync(FormattableString.Invariant($"SelectFence({ID}, {Latitude}, {Longitude})"));
             }
         }
         catch (Exception)
@@ -191,7 +191,7 @@ public partial class EditFencesPage : ContentPage
 
     }
     /// <summary>
-    /// Async void, so callers cannot await it. Every failure is swallowed by the catch, and
+    /// Async void, so callers cannot await it. A failure is reported and cancels the edit, and
     /// IsEditing is only set when the script returns a non-empty result.
     /// </summary>
     private async void NewFence(string Shape, string UsePostcode)
@@ -237,7 +237,7 @@ public partial class EditFencesPage : ContentPage
 
                 if (Shape == "Circle")
                 {
-                    lResult = await webMap.EvaluateJavaScriptAsync($"NewCircle({mNewFence.Path[0].Latitude}, {mNewFence.Path[0].Longitude}, {mNewFence.RadiusMetres}, 0)");
+                    lResult = await webMap.EvaluateJavaScriptAsync(FormattableString.Invariant($"NewCircle({mNewFence.Path[0].Latitude}, {mNewFence.Path[0].Longitude}, {mNewFence.RadiusMetres}, 0)"));
                 }
                 else if (Shape == "Polygon")
                 {
@@ -257,7 +257,7 @@ public partial class EditFencesPage : ContentPage
                 }
                 else if (Shape == "Marker")
                 {
-                    lResult = await webMap.EvaluateJavaScriptAsync($"NewMarker({mNewFence.Path[0].Latitude}, {mNewFence.Path[0].Longitude}, 0)");
+                    lResult = await webMap.EvaluateJavaScriptAsync(FormattableString.Invariant($"NewMarker({mNewFence.Path[0].Latitude}, {mNewFence.Path[0].Longitude}, 0)"));
                 }
 
                 if (!string.IsNullOrEmpty(lResult))
@@ -266,8 +266,10 @@ public partial class EditFencesPage : ContentPage
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            App.Api.ErrorHandler(ex.Message + " occurred while creating a fence", LogItemTypeEnum.General);
+            CancelEdit();
         }
     }
 
@@ -324,7 +326,7 @@ public partial class EditFencesPage : ContentPage
         {
             if (mPageReady && mNewFence is not null )
             {
-                string lResult = await webMap.EvaluateJavaScriptAsync($"SwitchShape({mNewFence.Path[0].Latitude}, {mNewFence.Path[0].Longitude})");
+                string lResult = await webMap.EvaluateJavaScriptAsync(FormattableString.Invariant($"SwitchShape({mNewFence.Path[0].Latitude}, {mNewFence.Path[0].Longitude})"));
             }
         }
         catch (Exception)

@@ -159,7 +159,7 @@ public partial class HistoryPage : ContentPage
         }
         catch (Exception ex)
         {
-            ex.ToString();
+            App.Api.ErrorHandler(ex.Message + " occurred while getting the history", LogItemTypeEnum.General);
         }
         finally
         {

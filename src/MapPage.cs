@@ -336,6 +336,8 @@ public partial class MapPage : ContentPage
         gridComm.SetValue(VisualElement.BackgroundColorProperty, Application.Current!.Resources["BackgroundColorInvert"]);
         gridComm.Padding = new Thickness(3, 0, 3, 0);
         gridComm.ColumnDefinitions.Add(new ColumnDefinition(new GridLength(30)));
+        gridComm.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+        gridComm.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
 
         Label lblCommIcon = new Label();
         lblCommIcon.Text = "\uF133";
@@ -421,6 +423,7 @@ public partial class MapPage : ContentPage
         gridGps.Padding = new Thickness(3, 3, 3, 3);
         gridGps.ColumnDefinitions.Add(new ColumnDefinition(new GridLength(30)));
         gridGps.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+        gridGps.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
 
         Label lblGpsIcon = new Label();
         lblGpsIcon.Text = "\uF133";

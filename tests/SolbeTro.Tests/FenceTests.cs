@@ -69,20 +69,58 @@ namespace SolbeTro.Tests
         }
 
         [Fact]
+        public void InACommaCultureNewFencesArePlacedAtThePostcodeAndTheMapCentre()
+        {
+            System.Globalization.CultureInfo lCulture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                foreach (string lAnswer in new[] { "Circle", "Search for a postcode", "SW1A 1AA" })
+                    Phone.Answers.Enqueue(lAnswer);
+                Phone.Tap("imgNew");
+                Phone.Type("txtName", "Ring");
+                Phone.Click("Save");
+                App.Api.MapPosition = new Location(51.50101, -0.14156);
+                Phone.Click("btnFences");
+                Phone.WaitUntil(() => Phone.Shown is EditFencesPage);
+                Phone.Answers.Enqueue("Marker");
+                Phone.Answers.Enqueue("At the map centre");
+                Phone.Tap("imgNew");
+                Phone.Type("txtName", "Pin");
+                Phone.Click("Save");
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = lCulture;
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
+            }
+
+            Assert.True(Await(App.Api.GetFences()));
+            Assert.Equal(new[] { ("Ring", 51.50101, -0.14156), ("Pin", 51.50101, -0.14156) },
+                App.Api.Fences.Skip(2).Select(x => (x.Name, Math.Round(x.Path[0].Latitude, 5), Math.Round(x.Path[0].Longitude, 5))));
+        }
+
+        [Fact]
         public void ASavedFenceKeepsItsNewNameAndDevices()
         {
             Phone.Select("lvwFences", 0);
             Phone.Type("txtName", "Depot North");
             Phone.Click("Add Device");
+            Phone.Click("frmAddDevice/Add Device");
+            Phone.Click("Add Device");
             Phone.Select("lvwAddDevice", 1);
             Phone.Click("frmAddDevice/Add Device");
+            Phone.Tap("imgRemoveDevice");
+            Assert.Contains("cmbDevices: Picker [Van 1 | Car 2]", Phone.Show());
+            Phone.Select("cmbDevices", 0);
+            Phone.Tap("imgRemoveDevice");
             Phone.Click("Save");
 
             Assert.IsType<SettingsPage>(Phone.Shown);
             Assert.True(Await(App.Api.GetFences()));
             Fence lFence = App.Api.Fences[0];
             Assert.Equal("Depot North", lFence.Name);
-            Assert.Equal(new[] { 101, 102 }, lFence.Devices);
+            Assert.Equal(new[] { 102 }, lFence.Devices);
             Assert.Equal("Circle", lFence.Shape);
         }
 

@@ -35,6 +35,10 @@ namespace SolbeTro.Tests
             Assert.Contains("DeviceGrid: Grid hidden", lScreen);
             MapPage lPage = (MapPage)Phone.Shown;
             Assert.Equal(51.507, Assert.Single(lPage.Pins).Location.Latitude);
+            Grid lComm = Phone.Find<Grid>("MapGrid").Children.OfType<Grid>().Single(g => Grid.GetRow(g) == 5);
+            ((Microsoft.Maui.ILayout)lComm).CrossPlatformMeasure(400, 30);
+            ((Microsoft.Maui.ILayout)lComm).CrossPlatformArrange(new Rect(0, 0, 400, 30));
+            Assert.Equal(new[] { 33.0, 397.0 }, lComm.Children.Skip(1).Take(2).Select(v => ((View)v).Frame.X));
 
             Phone.Tap("imgBack");
             Assert.Contains("MapGrid: Grid hidden", Phone.Show());
