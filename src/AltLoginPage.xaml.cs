@@ -290,9 +290,8 @@ public partial class AltLoginPage : ContentPage
         }
         catch (Exception lEx)
         {
-            // The error text is set but lblError was hidden at the start of Login and is not made
-            // visible here.
             lblError.Text = lEx.Message;
+            lblError.IsVisible = true;
         }
         finally
         {

@@ -86,9 +86,9 @@ public partial class CommandsPage : ContentPage
 
 			await App.MakeToast(err.Message, ToastDuration.Long);
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
-
+			ErrorHandler(ex.Message);
 		}
         finally
         {

@@ -67,8 +67,8 @@ public partial class DevicePage : ContentPage
                 mUID = lDevice.UID;
 
                 // GetAlertContacts returns null when no device is selected. Inside this branch a
-                // null result from the API makes the next lines throw, and the empty catch below
-                // then leaves the page only partly filled.
+                // null result from the API makes the next lines throw, and the catch below then
+                // shows the failure to communicate.
                 AlertContacts lContacts = lDevice.AlertContacts;
 
 
@@ -251,8 +251,7 @@ public partial class DevicePage : ContentPage
         }
         catch (Exception)
         {
-
-
+            await App.MakeToast(lAccount?.FailToComText ?? User.FailToComText, ToastDuration.Long);
         }
 
         Loading.IsVisible = false;
@@ -299,6 +298,12 @@ public partial class DevicePage : ContentPage
 
                 tCount = 0;
                 lContacts = lDevice.AlertContacts;
+                // Without loaded alert contacts there is nothing to rebuild them from.
+                if (lContacts == null)
+                {
+                    await App.MakeToast(lAccount.FailedSaveDevText, ToastDuration.Long);
+                    return;
+                }
 
                 // These edits go straight onto App.Api.SelectedDevice. If UpdateDevice fails, the
                 // in-memory device keeps the unsaved values.

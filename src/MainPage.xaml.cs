@@ -34,9 +34,11 @@ namespace SolbeTro
                 App.Api.Cache = await App.Api.Storage.LoadFromStorage();
 
 
+                lvwLogins.SelectionChanged -= LvwLogins_SelectionChanged;
                 lvwLogins.SelectionChanged += LvwLogins_SelectionChanged;
 
                 lTap.Tapped += LTap_Tapped;
+                imgLogo.GestureRecognizers.Clear();
                 imgLogo.GestureRecognizers.Add(lTap);
                 Console.WriteLine("MainPage.LoadStorage");
                 lblForgotPassword.IsVisible = !string.IsNullOrEmpty(App.Api.Cache.ForgotPasswordUrl);
@@ -276,6 +278,7 @@ namespace SolbeTro
             catch (Exception lException)
             {
                 lblError.Text = lException.Message;
+                lblError.IsVisible = true;
                 App.Api.ErrorHandler($"{lException.Message} occurred while attempting to execute Login", LogItemTypeEnum.General);
             }
             finally

@@ -163,11 +163,12 @@ public class CustomDatePickerHandler : DatePickerHandler
                        
                         (sender, args) =>
                         {
-                            // Setting Date first means TriggerOkPressed fires after the control
-                            // holds the new value, and OkPressed fires even when the date is
-                            // unchanged.
+                            // A changed date raises OkPressed through DateSelected; an unchanged one
+                            // through TriggerOkPressed, so OK raises it once either way.
+                            bool lUnchanged = customDatePicker.Date == args.Date;
                             customDatePicker.Date = args.Date;
-                            customDatePicker.TriggerOkPressed();
+                            if (lUnchanged)
+                                customDatePicker.TriggerOkPressed();
                         },
                         customDatePicker.Date.Year,
                         customDatePicker.Date.Month - 1,

@@ -79,13 +79,13 @@ namespace SolbeTro.ViewModels
             Settings2PageCommand = new RelayCommand(PreferencesDist01);
             Settings3PageCommand = new RelayCommand(PreferencesDist02);
             // Both date-range commands read the two picker values when the command runs and pass
-            // them on as objects.
-            Settings4PageCommand = new AsyncRelayCommand(async () => await Task.Run(() => PreferencesDistI001(SimpleDatePicker1_DateSelected, SimpleDatePicker2_DateSelected)));
+            // them on as objects. A failure ends in the command's ExecutionTask.
+            Settings4PageCommand = new AsyncRelayCommand(async () => await Task.Run(() => PreferencesDistI001(SimpleDatePicker1_DateSelected, SimpleDatePicker2_DateSelected)), AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler);
             Settings5PageCommand = new RelayCommand(PreferencesDist03);
             Settings6PageCommand = new RelayCommand(PreferencesDist04);
             SettingsMotoPageCommand = new RelayCommand(PreferencesDist05);
             SettingsDeletePageCommand = new RelayCommand(PreferencesDist10);
-            Settings10PageCommand = new AsyncRelayCommand(async () => await Task.Run(() => PreferencesReSyncTS(SimpleDatePicker1_DateSelected, SimpleDatePicker2_DateSelected)));
+            Settings10PageCommand = new AsyncRelayCommand(async () => await Task.Run(() => PreferencesReSyncTS(SimpleDatePicker1_DateSelected, SimpleDatePicker2_DateSelected)), AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler);
             SettingsSaveCommand = new RelayCommand(SaveAppSettings);
             SettingsDeleteCommand = new RelayCommand(DeleteStorage);
             SettingsExitCommand = new RelayCommand(Deexit);
@@ -200,7 +200,7 @@ namespace SolbeTro.ViewModels
         /// The pickers' text must match the current culture's short date pattern, or ParseExact
         /// throws. A null picker leaves that date at its default.
         /// </summary>
-        private async void PreferencesDistI001(object? StartD, object? EndD)
+        private async Task PreferencesDistI001(object? StartD, object? EndD)
         {
             IsArchVisible = IsNotifyService = IsDist1 = IsDist2 = IsRQ = IsHour = IsRQM = IsGoRQ = IsDist0 = false;
             Api.RNotificationPt notification = new();
@@ -291,7 +291,10 @@ namespace SolbeTro.ViewModels
             else
                 GoMakeVisible();
 
-            IsArchVisible = IsNotifyService = IsDist1 = IsDist2 = IsRQ = IsHour = false;
+            IsArchVisible = IsNotifyService = IsDist1 = IsDist2 = false;
+            // The first tap keeps the panels it set up.
+            if (PinsHiddenClicked != 1)
+                IsRQ = IsHour = false;
 
             // Every path except the early return ends on DebugPage.
             await Shell.Current.GoToAsync(nameof(DebugPage));
@@ -310,10 +313,12 @@ namespace SolbeTro.ViewModels
             if ((!(Pref.BYTEthreshold > (long)(((float)(IsServiceRunning() == true ? 0 : 1024 * 2048 + 1024 * Globals.Contacts.Count + 16 + Globals.SelectedUsers * 256))))) &&
                     bb != 0)
             {
-                // While the service runs, it is rebound with UploadFromService flipped.
+                // While the service runs, it is rebound with UploadFromService flipped, then the
+                // setting is restored.
                 if (true == IsServiceRunning())
                 {
-                    var d0 = Pref.UploadFromService = !Pref.UploadFromService;
+                    var d0 = Pref.UploadFromService;
+                    Pref.UploadFromService = !d0;
                     doBindService(true);
                     Pref.UploadFromService = d0;
                 }
@@ -473,17 +478,17 @@ namespace SolbeTro.ViewModels
             // no offsets.
             if (double.TryParse(EoffsetT, NumberStyles.Float, CultureInfo.InvariantCulture, out double top2) && double.TryParse(NoffsetT, NumberStyles.Float, CultureInfo.InvariantCulture, out double right2))
             {
-                eText = right2 != 0 || top2 != 0 ? "https://www.google.com/maps/@" + Math.Round(GlobalLat + top2, 7) + "," + Math.Round(GlobalLong + right2, 7) + ",8z" : "https://www.google.com/maps/@" + Math.Round(GlobalLat, 7) + "," + Math.Round(GlobalLong, 7) + ",8z";
+                eText = right2 != 0 || top2 != 0 ? "https://www.google.com/maps/@" + Math.Round(GlobalLat + top2, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong + right2, 7).ToString(CultureInfo.InvariantCulture) + ",8z" : "https://www.google.com/maps/@" + Math.Round(GlobalLat, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong, 7).ToString(CultureInfo.InvariantCulture) + ",8z";
             }
             else
-                eText = "https://www.google.com/maps/@" + Math.Round(GlobalLat, 7) + "," + Math.Round(GlobalLong, 7) + ",8z";
+                eText = "https://www.google.com/maps/@" + Math.Round(GlobalLat, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong, 7).ToString(CultureInfo.InvariantCulture) + ",8z";
 
             location2 = new Location(GlobalLat, GlobalLong);
-            // When both parse, SetCurrentPlace receives EoffsetT and NoffsetT as the coordinates
-            // themselves. This differs from the link, which adds them to GlobalLat and GlobalLong.
+            // When both parse, SetCurrentPlace receives GlobalLat and GlobalLong plus the offsets,
+            // as the link does.
             if (double.TryParse(EoffsetT, NumberStyles.Float, CultureInfo.InvariantCulture, out double edgeA) && double.TryParse(NoffsetT, NumberStyles.Float, CultureInfo.InvariantCulture, out double edgeB))
             {
-                location2 = new Location(edgeA, edgeB);
+                location2 = new Location(GlobalLat + edgeA, GlobalLong + edgeB);
             }
             // TaNotes prefixes the copied map link only when it is under 256 characters and
             // contains " | ". Otherwise GlobalLoc is used. The clipboard call is not awaited.

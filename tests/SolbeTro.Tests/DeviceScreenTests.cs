@@ -21,6 +21,19 @@ namespace SolbeTro.Tests
         }
 
         [Fact]
+        public void DeviceSettingsShowAFailedLoadAndDoNotSaveWithoutContacts()
+        {
+            App.Api.ApiUrl = "http://127.0.0.1:1/";
+            Phone.Tap("imgDevice");
+            Assert.Equal("Failed to communicate with the server.", Toasts.Last());
+
+            Phone.Type("txtLowBatt", "15");
+            Phone.Type("txtSpeed", "90");
+            Phone.Click("btnSave");
+            Assert.Equal("Failed to save the device settings", Toasts.Last());
+        }
+
+        [Fact]
         public void DeviceSettingsLoadAndSave()
         {
             Phone.Tap("imgDevice");

@@ -68,6 +68,14 @@ namespace SolbeTro.Tests
             Assert.Equal(128, mModel.TSStorage.DistanceAgencies);
             Assert.Equal(128, mModel.TSStorage.DistanceForbidden);
             Assert.Equal(500, mModel.TSStorage.DistanceHome);
+
+            typeof(NotificationService).GetProperty("IsRunning").SetValue(null, true);
+            File.WriteAllText(Path.Combine(lArchives, "1.zip"), "x");
+            mModel.Pref.BYTEthreshold = 0;
+            bool lUpload = mModel.Pref.UploadFromService;
+            mModel.SettingsDeletePageCommand.Execute(null);
+            Assert.Empty(Directory.GetFiles(lArchives));
+            Assert.Equal(lUpload, mModel.Pref.UploadFromService);
         }
 
         [Fact]
@@ -82,7 +90,7 @@ namespace SolbeTro.Tests
         [Fact]
         public void CopiedCoordinatesAddTheOffsetsWhenBothAreNumbers()
         {
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             mModel.GlobalLat = 42.1;
             mModel.GlobalLong = 23.2;
             mModel.GlobalLoc = "Sofia";
@@ -97,7 +105,7 @@ namespace SolbeTro.Tests
             mModel.TaNotes = "Home | Work";
             mModel.SettingsCoordCommand.Execute(null);
             Assert.Equal("Home | Work: https://www.google.com/maps/@42.6,23.45,8z", Phone.Clipboard.Text);
-            Assert.Equal((0.5, 0.25), (mModel.MyPlaces.Latitude, mModel.MyPlaces.Longitude));
+            Assert.Equal((42.6, 23.45), (Math.Round(mModel.MyPlaces.Latitude, 7), Math.Round(mModel.MyPlaces.Longitude, 7)));
         }
 
         [Fact]
@@ -110,12 +118,15 @@ namespace SolbeTro.Tests
             mModel.SimpleDatePicker2_DateSelected = "12/05/2026";
 
             Await(mModel.Settings4PageCommand.ExecuteAsync(null).ContinueWith(t => true));
-            for (int i = 0; i < 100 && mModel.TSStorage.Datetime == DateTime.MinValue; i++)
-                Thread.Sleep(20);
 
             string lSent = Assert.Single(NotificationService.Notified);
             Assert.Contains("\"StartingDate\":\"2026-12-01T00:00:00\",\"EndingDate\":\"2026-12-05T00:00:00\"", lSent);
             Assert.Contains("\"Latitude\":1.5", lSent);
+
+            mModel.SimpleDatePicker1_DateSelected = "2026-12-01";
+            mModel.Settings4PageCommand.Execute(null);
+            Await(mModel.Settings4PageCommand.ExecutionTask!.ContinueWith(t => true));
+            Assert.IsType<FormatException>(mModel.Settings4PageCommand.ExecutionTask.Exception!.InnerException);
         }
 
         [Fact]
