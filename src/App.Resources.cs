@@ -4,7 +4,7 @@ using Microsoft.Maui.Graphics;
 
 namespace SolbeTro
 {
-    public partial class App : Microsoft.Maui.Controls.Application
+    public partial class App : Application
     {
         /// <summary>
         /// Resources are added in order; styles read earlier entries, so colours come first.
@@ -21,8 +21,8 @@ namespace SolbeTro
             this.Resources.Add("LightBorderColour", new Color(0.86666667461395264f, 0.86666667461395264f, 0.86666667461395264f, 1f));
             this.Resources.Add("PlaceholderColour", new Color(0.5882353186607361f, 0.5882353186607361f, 0.5882353186607361f, 1f));
             this.Resources.Add("PlaceholderColour2", new Color(0.5882353186607361f, 0.5882353186607361f, 0.5882353186607361f, 1f));
-            this.Resources.Add("NormalFontSize", (double)(15d));
-            this.Resources.Add("ButtonFontSize", (double)(15d));
+            this.Resources.Add("NormalFontSize", 15d);
+            this.Resources.Add("ButtonFontSize", 15d);
 
             Style navigationPageStyle = new Style(typeof(NavigationPage));
             navigationPageStyle.Setters.Add(new Setter { Property = NavigationPage.BarBackgroundColorProperty, Value = this.Resources["AccentColour"] });
@@ -33,13 +33,13 @@ namespace SolbeTro
             logoImageStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Center });
             logoImageStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Start });
             logoImageStyle.Setters.Add(new Setter { Property = Image.SourceProperty, Value = ImageSource.FromFile("logo.png") });
-            logoImageStyle.Setters.Add(new Setter { Property = VisualElement.OpacityProperty, Value = (double)(0.7) });
+            logoImageStyle.Setters.Add(new Setter { Property = VisualElement.OpacityProperty, Value = 0.7 });
             this.Resources.Add("logoImage", logoImageStyle);
 
             Style buttonStyle = new Style(typeof(Button));
             buttonStyle.Setters.Add(new Setter { Property = Button.CornerRadiusProperty, Value = 20 });
             buttonStyle.Setters.Add(new Setter { Property = VisualElement.BackgroundColorProperty, Value = new DynamicResource("ButtColor") });
-            buttonStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = (double)(50) });
+            buttonStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = 50d });
             buttonStyle.Setters.Add(new Setter { Property = Button.TextColorProperty, Value = new DynamicResource("ButtTextColor") });
             this.Resources.Add(buttonStyle);
 

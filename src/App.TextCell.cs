@@ -4,7 +4,7 @@ using Microsoft.Maui.Graphics;
 
 namespace SolbeTro
 {
-    public partial class App : global::Microsoft.Maui.Controls.Application
+    public partial class App : Application
     {
         private sealed class TextTemplateLoader
         {
@@ -20,46 +20,46 @@ namespace SolbeTro
             /// </summary>
             internal object LoadDataTemplate()
             {
-                var view = new global::Microsoft.Maui.Controls.ViewCell();
-                var contentView = new global::Microsoft.Maui.Controls.ContentView();
+                var view = new ViewCell();
+                var contentView = new ContentView();
                 // With zero padding, the grid margin alone sets the row's inset.
-                contentView.SetValue(global::Microsoft.Maui.Controls.Compatibility.Layout.PaddingProperty, new global::Microsoft.Maui.Thickness(0, 0, 0, 0));
-                contentView.SetValue(global::Microsoft.Maui.Controls.View.VerticalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.FillAndExpand);
-                var grid = new global::Microsoft.Maui.Controls.Grid();
-                grid.SetValue(global::Microsoft.Maui.Controls.View.MarginProperty, new global::Microsoft.Maui.Thickness(10, 6, 10, 6));
-                var columnDefinition = new global::Microsoft.Maui.Controls.ColumnDefinition();
-                columnDefinition.SetValue(global::Microsoft.Maui.Controls.ColumnDefinition.WidthProperty, global::Microsoft.Maui.GridLength.Auto);
+                contentView.SetValue(Microsoft.Maui.Controls.Compatibility.Layout.PaddingProperty, new Thickness(0, 0, 0, 0));
+                contentView.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
+                var grid = new Grid();
+                grid.SetValue(View.MarginProperty, new Thickness(10, 6, 10, 6));
+                var columnDefinition = new ColumnDefinition();
+                columnDefinition.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
                 grid.ColumnDefinitions.Add(columnDefinition);
-                var columnDefinition2 = new global::Microsoft.Maui.Controls.ColumnDefinition();
+                var columnDefinition2 = new ColumnDefinition();
                 // This zero-width column keeps column 1 empty, so the label (Auto) gets only its
                 // text width and the entry in column 2 gets all the remaining width.
-                columnDefinition2.SetValue(global::Microsoft.Maui.Controls.ColumnDefinition.WidthProperty, new global::Microsoft.Maui.GridLength(0));
+                columnDefinition2.SetValue(ColumnDefinition.WidthProperty, new GridLength(0));
                 grid.ColumnDefinitions.Add(columnDefinition2);
-                var columnDefinition3 = new global::Microsoft.Maui.Controls.ColumnDefinition();
-                columnDefinition3.SetValue(global::Microsoft.Maui.Controls.ColumnDefinition.WidthProperty, new global::Microsoft.Maui.GridLength(1, global::Microsoft.Maui.GridUnitType.Star));
+                var columnDefinition3 = new ColumnDefinition();
+                columnDefinition3.SetValue(ColumnDefinition.WidthProperty, new GridLength(1, GridUnitType.Star));
                 grid.ColumnDefinitions.Add(columnDefinition3);
-                var label = new global::Microsoft.Maui.Controls.Label();
-                label.SetValue(global::Microsoft.Maui.Controls.Grid.ColumnProperty, 0);
-                label.SetBinding(global::Microsoft.Maui.Controls.Label.TextProperty, new global::Microsoft.Maui.Controls.Binding("Label", global::Microsoft.Maui.Controls.BindingMode.OneWay));
+                var label = new Label();
+                label.SetValue(Grid.ColumnProperty, 0);
+                label.SetBinding(Label.TextProperty, new Binding("Label", BindingMode.OneWay));
                 // The hard cast throws if "NormalFontSize" is missing from root.Resources or is
                 // not stored as a double.
-                label.SetValue(global::Microsoft.Maui.Controls.Label.FontSizeProperty, (double)root.Resources["NormalFontSize"]);
-                label.SetValue(global::Microsoft.Maui.Controls.Label.TextColorProperty, global::Microsoft.Maui.Graphics.Colors.Black);
-                label.SetValue(global::Microsoft.Maui.Controls.View.VerticalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Center);
+                label.SetValue(Label.FontSizeProperty, (double)root.Resources["NormalFontSize"]);
+                label.SetValue(Label.TextColorProperty, Colors.Black);
+                label.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
                 grid.Children.Add(label);
-                var entry = new global::Microsoft.Maui.Controls.Entry();
-                entry.SetValue(global::Microsoft.Maui.Controls.Grid.ColumnProperty, 2);
+                var entry = new Entry();
+                entry.SetValue(Grid.ColumnProperty, 2);
                 // TwoWay writes the user's edits back to Value on the cell's binding context.
-                entry.SetBinding(global::Microsoft.Maui.Controls.Entry.TextProperty, new global::Microsoft.Maui.Controls.Binding("Value", global::Microsoft.Maui.Controls.BindingMode.TwoWay));
-                entry.SetValue(global::Microsoft.Maui.Controls.VisualElement.StyleProperty, root.Resources["MyEntryWhiteBackgroundStyle2"]);
+                entry.SetBinding(Entry.TextProperty, new Binding("Value", BindingMode.TwoWay));
+                entry.SetValue(VisualElement.StyleProperty, root.Resources["MyEntryWhiteBackgroundStyle2"]);
                 // These directly set values take precedence over any TextColor or FontSize setters
                 // in the style applied above.
-                entry.SetValue(global::Microsoft.Maui.Controls.Entry.TextColorProperty, global::Microsoft.Maui.Graphics.Colors.Black);
-                entry.SetValue(global::Microsoft.Maui.Controls.Entry.FontSizeProperty, (double)root.Resources["NormalFontSize"]);
-                entry.SetValue(global::Microsoft.Maui.Controls.View.VerticalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Center);
-                entry.SetBinding(global::Microsoft.Maui.Controls.Entry.PlaceholderProperty, new global::Microsoft.Maui.Controls.Binding("Placeholder", global::Microsoft.Maui.Controls.BindingMode.OneWay));
+                entry.SetValue(Entry.TextColorProperty, Colors.Black);
+                entry.SetValue(Entry.FontSizeProperty, (double)root.Resources["NormalFontSize"]);
+                entry.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
+                entry.SetBinding(Entry.PlaceholderProperty, new Binding("Placeholder", BindingMode.OneWay));
                 grid.Children.Add(entry);
-                contentView.SetValue(global::Microsoft.Maui.Controls.ContentView.ContentProperty, grid);
+                contentView.SetValue(ContentView.ContentProperty, grid);
                 view.View = contentView;
                 return view;
             }
