@@ -14,7 +14,7 @@ namespace SolbeTro
         public string BLEUID { get; set; }
         public int BLEMaj { get; set; }
         public int BLEMin { get; set; }
-        public DisanceUnits? DistanceUnits { get; set; }
+        public DistanceUnits? DistanceUnits { get; set; }
         public DateFormat? DateFormat { get; set; }
         public Language? Lang { get; set; }
 

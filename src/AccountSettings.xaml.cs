@@ -151,8 +151,8 @@ public partial class AccountSettings : ContentPage
 
         if (App.Api.SelectedUnitSpeed != null)
         {
-            // The enum value is the list ID, so 1 ("kph") is stored as DisanceUnits value 1.
-            lAccount.DistanceUnits = (DisanceUnits)App.Api.SelectedUnitSpeed.ID;
+            // The enum value is the list ID, so 1 ("kph") is stored as DistanceUnits value 1.
+            lAccount.DistanceUnits = (DistanceUnits)App.Api.SelectedUnitSpeed.ID;
         }
 
         if (App.Api.SelectedDateFormat != null)

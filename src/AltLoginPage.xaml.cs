@@ -23,7 +23,7 @@ public partial class AltLoginPage : ContentPage
     private int mCount;
 
     private DateTime mTappedAt = DateTime.Now;
-    private bool lLoginawait;
+    private bool loginInProgress;
     protected override bool OnBackButtonPressed()
     {
         // Returning true consumes the back button, so the user cannot leave the sign-in screen
@@ -246,9 +246,9 @@ public partial class AltLoginPage : ContentPage
     {
         // Blocks a second login while one is in progress; the flag is cleared in Login's finally
         // block.
-        if (!lLoginawait)
+        if (!loginInProgress)
         {
-            lLoginawait = true;
+            loginInProgress = true;
             await Login(txtUsername.Text, txtPassword.Text, chkLogin.IsChecked);
         }
     }
@@ -297,7 +297,7 @@ public partial class AltLoginPage : ContentPage
         {
             Loading.IsVisible = false;
             Loading.IsRunning = false;
-            lLoginawait = false;
+            loginInProgress = false;
         }
     }
 }

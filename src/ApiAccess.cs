@@ -56,7 +56,7 @@ namespace SolbeTro
 
         public string DistanceUnits
         {
-            get { return CurrentLogin?.DistanceUnits == DisanceUnits.Kilometers ? "kph" : "mph"; }
+            get { return CurrentLogin?.DistanceUnits == SolbeTro.DistanceUnits.Kilometers ? "kph" : "mph"; }
         }
 
         public string DateTimeFormat

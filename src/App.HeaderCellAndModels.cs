@@ -40,7 +40,7 @@ public partial class App : Application
 
 
 
-public class AppUSerLocations
+public class AppUserLocations
 {
 	public int ID { get; set; }
 	public bool Show { get; set; }

@@ -3,7 +3,7 @@ namespace SolbeTro
 	/// <summary>
 	/// Miles is 0, the default value.
 	/// </summary>
-	public enum DisanceUnits
+	public enum DistanceUnits
 	{
 		Miles,
 		Kilometers

@@ -12,7 +12,7 @@ namespace SolbeTro
     public delegate void MarkerMovedHandler(CMMarker Marker);
     public delegate void DeviceSelectedHandler(CMDevice Device);
     public delegate void FenceSelectedHandler(Fence Fence);
-    public delegate void OtherUsersHandler(List<AppUSerLocations> Users);
+    public delegate void OtherUsersHandler(List<AppUserLocations> Users);
     public delegate void FencesUpdatedHandler(List<Fence> Fences);
     public delegate void CenterChangedHandler(Microsoft.Maui.Devices.Sensors.Location Center);
     /// <summary>

@@ -13,7 +13,7 @@ namespace SolbeTro
     {
         int mCount = 0;
         DateTime mTappedAt = DateTime.Now;
-        bool lLoginawait = false;
+        bool loginInProgress = false;
 
         public MainPage()
         {
@@ -237,9 +237,9 @@ namespace SolbeTro
 
         private async void CMBlack_Clicked(object sender, EventArgs e)
         {
-            if (!lLoginawait)
+            if (!loginInProgress)
             {
-                lLoginawait = true;
+                loginInProgress = true;
                 await Login(txtUsername.Text, txtPassword.Text, chkLogin.IsChecked);
             }
         }
@@ -285,7 +285,7 @@ namespace SolbeTro
             {
                 Loading.IsVisible = false;
                 Loading.IsRunning = false;
-                lLoginawait = false;
+                loginInProgress = false;
             }
         }
 

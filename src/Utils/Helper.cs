@@ -40,10 +40,10 @@ namespace SolbeTro.Utils
             return '\"' + Name + '\"' + ": " + Value + ",\n";
         }
         /// <summary>
-        /// Returns a double despite the name. Text that does not parse, is negative, or is NaN
+        /// Text that does not parse, is negative, or is NaN
         /// gives 4, so "-2" gives 4 and "7.5" gives 7.5. Parsing follows the current culture.
         /// </summary>
-        public static double stringToInt(string? str)
+        public static double StringToDouble(string? str)
         {
             return !double.TryParse(str, out double i1) || !(i1 >= 0) ? 4 : i1;
         }

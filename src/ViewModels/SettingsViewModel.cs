@@ -80,19 +80,19 @@ namespace SolbeTro.ViewModels
             Settings3PageCommand = new RelayCommand(PreferencesDist02);
             // Both date-range commands read the two picker values when the command runs and pass
             // them on as objects. A failure ends in the command's ExecutionTask.
-            Settings4PageCommand = new AsyncRelayCommand(async () => await Task.Run(() => PreferencesDistI001(SimpleDatePicker1_DateSelected, SimpleDatePicker2_DateSelected)), AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler);
-            Settings5PageCommand = new RelayCommand(PreferencesDist03);
-            Settings6PageCommand = new RelayCommand(PreferencesDist04);
-            SettingsMotoPageCommand = new RelayCommand(PreferencesDist05);
-            SettingsDeletePageCommand = new RelayCommand(PreferencesDist10);
+            Settings4PageCommand = new AsyncRelayCommand(async () => await Task.Run(() => PreferencesDateRange(SimpleDatePicker1_DateSelected, SimpleDatePicker2_DateSelected)), AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler);
+            Settings5PageCommand = new RelayCommand(PreferencesNotifyPeriod);
+            Settings6PageCommand = new RelayCommand(PreferencesPinsHidden);
+            SettingsMotoPageCommand = new RelayCommand(PreferencesContinueService);
+            SettingsDeletePageCommand = new RelayCommand(PreferencesResetDistances);
             Settings10PageCommand = new AsyncRelayCommand(async () => await Task.Run(() => PreferencesReSyncTS(SimpleDatePicker1_DateSelected, SimpleDatePicker2_DateSelected)), AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler);
             SettingsSaveCommand = new RelayCommand(SaveAppSettings);
             SettingsDeleteCommand = new RelayCommand(DeleteStorage);
-            SettingsExitCommand = new RelayCommand(Deexit);
+            SettingsExitCommand = new RelayCommand(Exit);
             SettingsBackCommand = new RelayCommand(SettingsBack);
             SettingsCoordCommand = new RelayCommand(Settings_CopyCoordinates);
 
-            // Starting values. The PreferencesDist10 reset writes 256 into most distances and 128
+            // Starting values. The distance reset writes 256 into most distances and 128
             // into two of them.
             Totalobec = 256;
 
@@ -133,7 +133,7 @@ namespace SolbeTro.ViewModels
                 // Corners run bottom-left, bottom-right, top-right, top-left, at ±0.001 latitude
                 // and ±0.002 longitude. Latitude is clamped to 42.7708335 to 43.3826912. At
                 // latitude 42.7712, the lower corners sit at 42.7708335 instead of 42.7702.
-                List<Location> MarkSPlaces = new List<Location>
+                List<Location> corners = new List<Location>
                 {
                     new Location(Math.Max(42.7708335d,MyPlaces.Latitude-0.001), MyPlaces.Longitude - 0.002),
                     new Location(Math.Max(42.7708335, MyPlaces.Latitude - 0.001), MyPlaces.Longitude + 0.002),
@@ -141,7 +141,7 @@ namespace SolbeTro.ViewModels
                     new Location(Math.Min(MyPlaces.Latitude + 0.001, 43.3826912), MyPlaces.Longitude - 0.002)
                 };
 
-                await State.OpenMapsTask(MarkSPlaces, mainState, Prof, TSStorage, SelectedUID);
+                await State.OpenMapsTask(corners, mainState, Prof, TSStorage, SelectedUID);
 
                 // Rounded to three decimals, e.g. 42.69751,23.32416 gives "42.698,23.324". The
                 // numbers are formatted with the current culture.
@@ -200,7 +200,7 @@ namespace SolbeTro.ViewModels
         /// The pickers' text must match the current culture's short date pattern, or ParseExact
         /// throws. A null picker leaves that date at its default.
         /// </summary>
-        private async Task PreferencesDistI001(object? StartD, object? EndD)
+        private async Task PreferencesDateRange(object? StartD, object? EndD)
         {
             IsArchVisible = IsNotifyService = IsDist1 = IsDist2 = IsRQ = IsHour = IsRQM = IsGoRQ = IsDist0 = false;
             Api.RNotificationPt notification = new();
@@ -216,7 +216,7 @@ namespace SolbeTro.ViewModels
             TSStorage.Datetime = DateTime.Now;
             DismissSnackbarIfAny();
         }
-        private void PreferencesDist03()
+        private void PreferencesNotifyPeriod()
         {
             IsPT = IsDist1 = IsDist2 = IsRQ = IsHour = IsRQM = IsGoRQ = IsDist0 = false;
             IsNotifyService = true;
@@ -263,7 +263,7 @@ namespace SolbeTro.ViewModels
             TSStorage.Datetime = DateTime.Now;
             DismissSnackbarIfAny();
         }
-        private async void PreferencesDist04()
+        private async void PreferencesPinsHidden()
         {
             // Successive taps go 1: set up panels, 2 to 4: GoMakeVisible, 5: counter back to 0 and
             // SettingsBack.
@@ -299,28 +299,28 @@ namespace SolbeTro.ViewModels
             // Every path except the early return ends on DebugPage.
             await Shell.Current.GoToAsync(nameof(DebugPage));
         }
-        private void PreferencesDist05()
+        private void PreferencesContinueService()
         {
             ContinueExecutionService(TimeConst);
         }
-        private void PreferencesDist10()
+        private void PreferencesResetDistances()
         {
-            var bb = Archivator.DeleteArchives(this);
+            var deletedArchives = Archivator.DeleteArchives(this);
             // The budget is 0 while the service runs. Otherwise it is 2 MiB plus 1 KiB per contact
             // plus 16 plus 256 per selected user. With 10 contacts and 2 users that is 2,107,920.
             // The reset needs BYTEthreshold at or below the budget and a nonzero result from
             // DeleteArchives.
-            if ((!(Pref.BYTEthreshold > (long)(((float)(IsServiceRunning() == true ? 0 : 1024 * 2048 + 1024 * Globals.Contacts.Count + 16 + Globals.SelectedUsers * 256))))) &&
-                    bb != 0)
+            if (!(Pref.BYTEthreshold > (IsServiceRunning() ? 0 : 1024 * 2048 + 1024 * Globals.Contacts.Count + 16 + Globals.SelectedUsers * 256)) &&
+                    deletedArchives != 0)
             {
                 // While the service runs, it is rebound with UploadFromService flipped, then the
                 // setting is restored.
-                if (true == IsServiceRunning())
+                if (IsServiceRunning())
                 {
-                    var d0 = Pref.UploadFromService;
-                    Pref.UploadFromService = !d0;
+                    var uploadFromService = Pref.UploadFromService;
+                    Pref.UploadFromService = !uploadFromService;
                     doBindService(true);
-                    Pref.UploadFromService = d0;
+                    Pref.UploadFromService = uploadFromService;
                 }
                 // Every distance gets 256 except DistanceAgencies and DistanceForbidden, which get
                 // 128. Distanceучилища and DistanceHome are not touched. A new distance property
@@ -414,7 +414,7 @@ namespace SolbeTro.ViewModels
                 TSStorage.DistanceGo = Totalobec;
                 TSStorage.DistanceStarbucks = Totalobec;
                 TSStorage.DistanceMac = Totalobec;
-                if (true == IsServiceRunning())
+                if (IsServiceRunning())
                 {
                     // Not awaited. It runs only when the service is up after the reset.
                     NotifyServiceAsync(Pref, false);
@@ -453,7 +453,7 @@ namespace SolbeTro.ViewModels
             AppSettingsService.DeleteStorage();
             Shell.Current.ForceLayout();
         }
-        private void Deexit()
+        private void Exit()
         {
             ExitApplication();
         }
@@ -471,29 +471,29 @@ namespace SolbeTro.ViewModels
 
         private void Settings_CopyCoordinates()
         {
-            string eText;
-            Location location2;
+            string mapLink;
+            Location place;
             // Offsets are parsed with the invariant culture. EoffsetT is added to the latitude and
             // NoffsetT to the longitude, rounded to 7 decimals. Zero offsets give the same link as
             // no offsets.
             if (double.TryParse(EoffsetT, NumberStyles.Float, CultureInfo.InvariantCulture, out double top2) && double.TryParse(NoffsetT, NumberStyles.Float, CultureInfo.InvariantCulture, out double right2))
             {
-                eText = right2 != 0 || top2 != 0 ? "https://www.google.com/maps/@" + Math.Round(GlobalLat + top2, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong + right2, 7).ToString(CultureInfo.InvariantCulture) + ",8z" : "https://www.google.com/maps/@" + Math.Round(GlobalLat, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong, 7).ToString(CultureInfo.InvariantCulture) + ",8z";
+                mapLink = right2 != 0 || top2 != 0 ? "https://www.google.com/maps/@" + Math.Round(GlobalLat + top2, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong + right2, 7).ToString(CultureInfo.InvariantCulture) + ",8z" : "https://www.google.com/maps/@" + Math.Round(GlobalLat, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong, 7).ToString(CultureInfo.InvariantCulture) + ",8z";
             }
             else
-                eText = "https://www.google.com/maps/@" + Math.Round(GlobalLat, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong, 7).ToString(CultureInfo.InvariantCulture) + ",8z";
+                mapLink = "https://www.google.com/maps/@" + Math.Round(GlobalLat, 7).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GlobalLong, 7).ToString(CultureInfo.InvariantCulture) + ",8z";
 
-            location2 = new Location(GlobalLat, GlobalLong);
+            place = new Location(GlobalLat, GlobalLong);
             // When both parse, SetCurrentPlace receives GlobalLat and GlobalLong plus the offsets,
             // as the link does.
             if (double.TryParse(EoffsetT, NumberStyles.Float, CultureInfo.InvariantCulture, out double edgeA) && double.TryParse(NoffsetT, NumberStyles.Float, CultureInfo.InvariantCulture, out double edgeB))
             {
-                location2 = new Location(GlobalLat + edgeA, GlobalLong + edgeB);
+                place = new Location(GlobalLat + edgeA, GlobalLong + edgeB);
             }
             // TaNotes prefixes the copied map link only when it is under 256 characters and
             // contains " | ". Otherwise GlobalLoc is used. The clipboard call is not awaited.
-            Clipboard.SetTextAsync((TaNotes.Length < 256 && TaNotes.Contains(" | ") ? TaNotes : GlobalLoc) + ": " + eText);
-            SetCurrentPlace(location2);
+            Clipboard.SetTextAsync((TaNotes.Length < 256 && TaNotes.Contains(" | ") ? TaNotes : GlobalLoc) + ": " + mapLink);
+            SetCurrentPlace(place);
             StartNotificationService(null, InputViewQ.Text);
         }
         #endregion

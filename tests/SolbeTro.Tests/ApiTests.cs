@@ -97,7 +97,7 @@ namespace SolbeTro.Tests
         {
             Login();
             Assert.Equal("kph", App.Api.DistanceUnits);
-            App.Api.CurrentLogin.DistanceUnits = DisanceUnits.Miles;
+            App.Api.CurrentLogin.DistanceUnits = DistanceUnits.Miles;
             App.Api.CurrentLogin.DateFormat = DateFormat.US;
             Assert.True(Await(App.Api.UpdateAccount()));
             Assert.Equal("mph", App.Api.DistanceUnits);
@@ -107,7 +107,7 @@ namespace SolbeTro.Tests
             Assert.True(Await(App.Api.UpdatePassword("demo1234", "new")));
             Assert.Equal(LoginResult.Invalid, Login());
             Assert.Equal(LoginResult.Success, Login("new"));
-            Assert.Equal(DisanceUnits.Miles, App.Api.CurrentLogin.DistanceUnits);
+            Assert.Equal(DistanceUnits.Miles, App.Api.CurrentLogin.DistanceUnits);
 
             Assert.True(Await(App.Api.GetPushSettings()));
             Assert.Equal(3, App.Api.PushSettings.Value);

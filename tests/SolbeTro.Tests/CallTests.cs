@@ -136,22 +136,22 @@ namespace SolbeTro.Tests
             Helper.TextLineJson(lText, "b", "x");
             Helper.TextNoJsonLine(lText, "c", "y");
             Assert.Equal("\"b\": \"x\",\nc: y", lText.ToString());
-            Assert.Equal(7.5, Helper.stringToInt("7.5"));
-            Assert.Equal(4, Helper.stringToInt("-2"));
-            Assert.Equal(4, Helper.stringToInt("x"));
+            Assert.Equal(7.5, Helper.StringToDouble("7.5"));
+            Assert.Equal(4, Helper.StringToDouble("-2"));
+            Assert.Equal(4, Helper.StringToDouble("x"));
         }
 
         [Fact]
         public void ADeviceFormatsItsReadings()
         {
-            App.Api.CurrentLogin = new AccountObj() { DistanceUnits = DisanceUnits.Kilometers, DateFormat = DateFormat.US };
+            App.Api.CurrentLogin = new AccountObj() { DistanceUnits = DistanceUnits.Kilometers, DateFormat = DateFormat.US };
             CMDevice lDevice = new CMDevice() { SpeedKPH = 100, Heading = 30, LastCommTime = "2026-12-13 08:15:00", PositionAccuracy = 500, PositionType = PositionTypes.GSM };
             Assert.Equal("100kph", lDevice.SpeedStr);
             Assert.Equal("NE", lDevice.HeadingStr);
             Assert.Equal("12/13/2026 08:15:00", lDevice.LastCommTimeString);
             Assert.Equal("    GSM 500m", lDevice.AccuracyStr);
 
-            App.Api.CurrentLogin.DistanceUnits = DisanceUnits.Miles;
+            App.Api.CurrentLogin.DistanceUnits = DistanceUnits.Miles;
             lDevice.SpeedKPH = 100;
             lDevice.Heading = 340;
             Assert.Equal("62mph", lDevice.SpeedStr);
