@@ -20,7 +20,7 @@ namespace SolbeTro
         {
             // An empty PIN opens the login page directly; any other value sends the user through
             // the PIN login page first.
-            if (SolbeTro.Services.SettingsService.Current.UserPin.Equals(""))
+            if (SettingsService.Current.UserPin.Equals(""))
                 return new Window(LoginPage());
             else
                 return new Window(new LoginPinPage(false));

@@ -1460,17 +1460,17 @@ namespace SolbeTro
                 Debugger.Log(0, "debugout", Name + "-" + StatusIconBase + " - " + Device.StatusIconBase);
                 this.StatusIconBase = Device.StatusIconBase;
 
-                byte[] img2 = await ImageSourceToByteArrayAsync("trail", StatusIconBase);
-                if (img2 == null)
+                byte[] trailImg = await ImageSourceToByteArrayAsync("trail", StatusIconBase);
+                if (trailImg == null)
                 {
-                    img2 = await App.Api.GetImage(this.StatusIconBase, this.StatusIcon);
+                    trailImg = await App.Api.GetImage(this.StatusIconBase, this.StatusIcon);
                 }
 
-                if (img2 != null)
+                if (trailImg != null)
                 {
                     this.StatusImageSource = ImageSource.FromStream(() =>
                     {
-                        return new MemoryStream(img2);
+                        return new MemoryStream(trailImg);
                     });
                 }
                 
@@ -1511,15 +1511,15 @@ namespace SolbeTro
         {
             try
             {
-                using var ms1 = Assembly.GetExecutingAssembly().
+                using var stream = Assembly.GetExecutingAssembly().
                    GetManifestResourceStream("SolbeTro.Resources.Images." + SubFolder.ToLower() + "." + Icon);
-                if (ms1 != null)
+                if (stream != null)
                 {
                     // The resource is read with a single Read call sized to the stream length.
-                    var uposition = new byte[(int)ms1.Length];
-                    ms1.Read(uposition, 0, uposition.Length);
+                    var bytes = new byte[(int)stream.Length];
+                    stream.Read(bytes, 0, bytes.Length);
 
-                    return uposition;
+                    return bytes;
                 }
                 else
                 {

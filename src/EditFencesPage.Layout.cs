@@ -628,8 +628,8 @@ public partial class EditFencesPage : ContentPage
           else
           {
                // The Id of the selected fence links the update to its existing applications.
-               Fence fence1 = (Fence)lvwFences.SelectedItem;
-               fence.DBID = fence1.DBID;
+               Fence selectedFence = (Fence)lvwFences.SelectedItem;
+               fence.DBID = selectedFence.DBID;
           }
 
           // Add the fence, or update it with the devices it now applies to.

@@ -55,9 +55,9 @@ public partial class MapPage : ContentPage
     private Image imgSpeed;
     private Image imgHeading;
     /// <summary>
-    /// Despite its name this is a Grid holding the accuracy text and icon; it starts hidden.
+    /// Holds the accuracy text and icon; it starts hidden.
     /// </summary>
-    private Grid lblAccuracy;
+    private Grid grdAccuracy;
     private Image imgAccuracy;
     private Image imgInterval;
     private Image imgAuxData;
@@ -671,10 +671,10 @@ public partial class MapPage : ContentPage
 
         MapDevStatusIcons.Children.Add(gridHeading);
 
-        lblAccuracy = new Grid();
-        lblAccuracy.IsVisible = false;
-        lblAccuracy.HeightRequest = 30;
-        lblAccuracy.BackgroundColor = Colors.Transparent;
+        grdAccuracy = new Grid();
+        grdAccuracy.IsVisible = false;
+        grdAccuracy.HeightRequest = 30;
+        grdAccuracy.BackgroundColor = Colors.Transparent;
 
         Label lblAccuracyText = new Label();
         lblAccuracyText.SetValue(VisualElement.BackgroundProperty, Application.Current!.Resources["BackgroundColor"]);
@@ -687,16 +687,16 @@ public partial class MapPage : ContentPage
         lblAccuracyText.VerticalOptions = LayoutOptions.Center;
         lblAccuracyText.Padding = new Thickness(0, 0, 5, 0);
         lblAccuracyText.Margin = new Thickness(10, 0, 0, 0);
-        lblAccuracy.Children.Add(lblAccuracyText);
+        grdAccuracy.Children.Add(lblAccuracyText);
 
         imgAccuracy = new Image();
         imgAccuracy.WidthRequest = 20;
         imgAccuracy.HeightRequest = 20;
         imgAccuracy.HorizontalOptions = LayoutOptions.Start;
         imgAccuracy.Source = ImageSource.FromFile("compass.png");
-        lblAccuracy.Children.Add(imgAccuracy);
+        grdAccuracy.Children.Add(imgAccuracy);
 
-        MapDevStatusIcons.Children.Add(lblAccuracy);
+        MapDevStatusIcons.Children.Add(grdAccuracy);
 
         Grid gridInterval = new Grid();
         gridInterval.WidthRequest = 60;

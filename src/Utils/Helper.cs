@@ -45,7 +45,7 @@ namespace SolbeTro.Utils
         /// </summary>
         public static double StringToDouble(string? str)
         {
-            return !double.TryParse(str, out double i1) || !(i1 >= 0) ? 4 : i1;
+            return !double.TryParse(str, out double value) || !(value >= 0) ? 4 : value;
         }
     }
 }

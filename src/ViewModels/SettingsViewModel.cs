@@ -464,7 +464,6 @@ namespace SolbeTro.ViewModels
             IsNotifyService = IsArchVisible = false;
             MapElements.IsVisible = true;
             SizeScreens = 0;
-            SizeScreens = 0;
             // The result is exactly Globals.baseWindow. Any other bits are dropped.
             SizeScreens = SizeScreens | Globals.baseWindow;
         }
